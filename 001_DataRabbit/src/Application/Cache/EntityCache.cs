@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using DataRabbit.ORM;
+using ESBasic;
+using DataRabbit.Core;
+using ESBasic.ObjectManagement.Managers;
+
+namespace DataRabbit.Application.Cache
+{
+    /// <summary>
+    /// Read cache without a lock. Refresh builds a new dictionary and then swaps the reference, so
+    /// a reader sees either the old set or the new one.
+    /// </summary>
+    public class EntityCache<TPKey, TEntity>: IEntityCache<TPKey,TEntity> where TEntity : class, ICachedEntity<TPKey>
+    { 
+   
+        public event CbSimple CacheRefreshed;
+
+        protected IDictionary<TPKey, TEntity> DictionaryEntity { get { return dicEntity; } }
+
+
+        private IDictionary<TPKey, TEntity> dicEntity = new Dictionary<TPKey, TEntity>();
+        private IList<TEntity> entityList = null;
+
+        
+       
+        public EntityCache(){
+            // An empty handler keeps CacheRefreshed non-null, so Refresh can raise it without a
+            // null check.
+            this.CacheRefreshed += new CbSimple(() => { });
+        }
+
+        private TransactionScopeFactory transactionScopeFactory;
+
+        #region ICache<TPKey>成员
+
+
+
+        public void Initialize()
+        {
+            this.Refresh();
+        }
+
+        public TransactionScopeFactory TransactionScopeFactory
+        {
+            set { this.transactionScopeFactory = value; }
+        }
+
+        public void Refresh()
+        {
+            IFilterTree tree = this.CreateFilterTree();
+            IList<TEntity> entityList = null;
+            //读取最新数据
+            using (TransactionScope sp = this.transactionScopeFactory.NewTransactionScope(false))
+            {
+                IOrmAccesser<TEntity> enumerator = sp.NewOrmAccesser<TEntity>();
+                if (tree == null)
+                {
+                    entityList = enumerator.GetAll();
+                }
+                else
+                {
+                    entityList = enumerator.GetMuch(tree);
+                }
+                sp.Commit();
+            }
+           
+
+            //生成字典
+
+            IDictionary<TPKey, TEntity> newDic = new Dictionary<TPKey, TEntity>();
+
+            foreach (TEntity entity in entityList)
+            {
+                newDic.Add(entity.GetID(), entity);
+            }
+
+
+            this.dicEntity = newDic;
+            // Clearing the list makes GetEntityList rebuild it from the new dictionary on its next
+            // call.
+            this.entityList = null;
+
+            // Exceptions from subscribers are swallowed so that a failing handler cannot fail the
+            // refresh.
+            try
+            {
+                this.CacheRefreshed();
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// A miss triggers a full Refresh, so each lookup of an absent ID reloads the table.
+        /// </summary>
+        public TEntity GetEntity(TPKey entityID)
+        {
+            if (!this.dicEntity.ContainsKey(entityID))
+            {
+                this.Refresh();
+            }
+            if (!this.dicEntity.ContainsKey(entityID))
+            {
+                return null;
+            }
+
+            return this.dicEntity[entityID];
+        }
+
+        /// <summary>
+        /// The built list is shared by all callers until the next Refresh.
+        /// </summary>
+        public IList<TEntity> GetEntityList()
+        {
+            if (this.entityList == null)
+            {
+                IList<TEntity> list = new List<TEntity>();
+                foreach (TEntity entity in this.dicEntity.Values)
+                {
+                    list.Add(entity);
+                }
+                this.entityList = list;
+            }
+
+            return this.entityList;
+        }
+
+        //子类覆盖生成过滤器树
+        protected virtual IFilterTree CreateFilterTree()
+        {
+            return null;
+        }
+
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using ESBasic;
+
+namespace DataRabbit.ORM
+{
+    /// <summary>
+    /// 实体过滤器，用于设置数据库查询，更新等操作的过滤条件
+    /// </summary>
+    [Serializable]
+    public class Filter:ColumnItem
+    {
+        /// <summary>
+        /// Equal unless a constructor or the setter changes it.
+        /// </summary>
+        private ComparisonOperators comparisonOperator = ComparisonOperators.Equal;
+
+        public Filter()
+        {
+        }
+
+        public Filter(string colName, object colVal)
+            : base(colName, colVal)
+        {
+        }
+
+        public Filter(string colName, object colVal, ComparisonOperators oper)
+            : base(colName, colVal)
+        {
+            this.comparisonOperator = oper;
+        }
+
+        /// <summary>
+        /// Copies only the name and value, so the operator stays Equal.
+        /// </summary>
+        public Filter(ColumnItem item)
+            :base(item.ColumnName, item.ColumnValue)
+        {
+        }
+
+        /// <summary>
+        /// 比较类型，默认是相等
+        /// </summary>
+        public ComparisonOperators ComparisonOperator
+        {
+            get { return comparisonOperator; }
+            set { comparisonOperator = value; }
+        }
+
+        public string GetBooleanExpression(DataRabbit.Core.IDataElementFactory eleFactory, string paraName)
+        {
+            string col = eleFactory.FormatFiledSafely(this.ColumnName);
+
+            return string.Format("{0}{1}{2}{3}", new object[] { col, EnumDescription.GetFieldText(ComparisonOperator), eleFactory.ParameterPrefix, paraName });
+        }        
+    }
+}

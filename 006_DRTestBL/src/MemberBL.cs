@@ -1,0 +1,108 @@
+using System;
+using DRTest.BLInterface;
+using DRTest.BEM;
+using DataRabbit.DBAccessing.Application;
+using DRTest.Entity;
+
+namespace DRTest.BL
+{
+    public class MemberBL:IMemberBL
+    {
+        /// <summary>
+        /// Null until supplied through the constructor or the setter; each method needs it set
+        /// first.
+        /// </summary>
+        private TransactionScopeFactory transactionScopeFactory;
+
+        public MemberBL()
+        {
+        }
+
+        public MemberBL(TransactionScopeFactory factory)
+        { 
+            this.transactionScopeFactory = factory;
+        }
+
+        /// <summary>
+        /// Write-only so an IOC container can inject the factory after using the parameterless
+        /// constructor.
+        /// </summary>
+        public TransactionScopeFactory TransactionScopeFactory
+        {
+            set
+            { 
+                this.transactionScopeFactory = value;
+            }
+        }
+
+        public LoginResult Login(string memberID, string passwordMD5)
+        {
+            LoginResult result = LoginResult.Success;
+            using (TransactionScope ts = this.transactionScopeFactory.NewTransactionScope())
+            {
+                MemberBEM bem = new MemberBEM(ts);
+                // Checks run in a fixed order: unknown ID, wrong password, disabled account; a
+                // disabled member with a wrong password gets WrongPassword, not Disabled.
+                Member member = bem.Get(memberID);
+                if (null == member)
+                {
+                    result = LoginResult.MemberIDNotExist;
+                }
+                else if (member.Password != passwordMD5)
+                {
+                    result = LoginResult.WrongPassword;
+                }
+                else if (false == member.Enabled)
+                {
+                    result = LoginResult.Disabled;
+                }
+                else
+                {
+                    result = LoginResult.Success;
+                    // Only a successful login updates the record; failed attempts leave
+                    // LastLoginTime unchanged.
+                    member.LastLoginTime = DateTime.Now;
+                    bem.Update(member);
+                }
+                // Committed on every outcome, including failures that wrote nothing.
+                ts.Commit();
+            }
+            return result;
+        }
+
+        public RegisterResult Register(string memberID, string name, string passwordMD5, UserLevel level)
+        {
+            RegisterResult result = RegisterResult.Success;
+            using (TransactionScope ts = this.transactionScopeFactory.NewTransactionScope())
+            {
+                MemberBEM bem = new MemberBEM(ts);
+                // The existence check and the insert share one scope, so a duplicate ID returns
+                // MemberIDAlreadyExists without inserting.
+                Member member = bem.Get(memberID);
+                if (null != member)
+                {
+                    result = RegisterResult.MemberIDAlreadyExists;
+                }
+                else
+                {
+                    Member newMember = new Member(memberID, name, passwordMD5, level);
+                    bem.Insert(newMember);
+                    result = RegisterResult.Success;
+                }
+                ts.Commit();
+            }
+            return result;
+        }
+
+        public void ChangeState(UserLevel level, bool enabled)
+        {
+            using (TransactionScope ts = this.transactionScopeFactory.NewTransactionScope())
+            {
+                MemberBEM bem = new MemberBEM(ts);
+                // Applies the enabled flag at the level given by level, not to a single member ID.
+                bem.ChangeState(level, enabled);
+                ts.Commit();
+            }
+        }
+    }
+}
