@@ -1,6 +1,7 @@
 using System.Collections.Generic;
-using DataRabbit.ORM;
-using DataRabbit.Schema;
+using DataRabbit.DBAccessing.ORM;
+using DataRabbit.DBAccessing.Application;
+using DataRabbit.DBAccessing.Schema;
 
 namespace DataRabbit.Application
 {

@@ -1,6 +1,7 @@
 using System.Data;
 using System.Collections.Generic;
-using DataRabbit.ORM;
+using DataRabbit.DBAccessing.ORM;
+using DataRabbit.DBAccessing.Application;
 
 namespace DataRabbit.Application
 {
@@ -108,6 +109,41 @@ namespace DataRabbit.Application
         public bool IsEntityExistInDB(TEntity entity)
         {
             return this.ormAccesser.IsEntityExistInDB(entity);
+        }
+
+        public IsolationLevel IsolationLevel
+        {
+            get { return this.ormAccesser.IsolationLevel; }
+        }
+
+        public object GetMaxField(string fieldName)
+        {
+            return this.ormAccesser.GetMaxField(fieldName);
+        }
+
+        public object GetMaxField(string fieldName, params Filter[] conditions)
+        {
+            return this.ormAccesser.GetMaxField(fieldName, conditions);
+        }
+
+        public object GetMaxField(string fieldName, IFilterTree conditionTree)
+        {
+            return this.ormAccesser.GetMaxField(fieldName, conditionTree);
+        }
+
+        public T GetAggregateValue<T>(AggregateQueryType aggregateType, string column, params Filter[] conditions)
+        {
+            return this.ormAccesser.GetAggregateValue<T>(aggregateType, column, conditions);
+        }
+
+        public IList<T> GetDistinctList<T>(string column, params Filter[] conditions)
+        {
+            return this.ormAccesser.GetDistinctList<T>(column, conditions);
+        }
+
+        public TEntity[] GetPage(int pageSize, int pageIndex, string orderField, bool ascending, out int totalCount, params Filter[] conditions)
+        {
+            return this.ormAccesser.GetPage(pageSize, pageIndex, orderField, ascending, out totalCount, conditions);
         }
 
         public TEntity GetOne(params Filter[] conditions)

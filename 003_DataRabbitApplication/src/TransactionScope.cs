@@ -1,12 +1,12 @@
 using System;
 using System.Data;
-using DataRabbit.Core;
-using DataRabbit.ORM;
-using DataRabbit.Schema;
-using DataRabbit.Relation;
-using DataRabbit.ORM.Mapping;
+using DataRabbit.DBAccessing.Core;
+using DataRabbit.DBAccessing.ORM;
+using DataRabbit.DBAccessing.Schema;
+using DataRabbit.DBAccessing.Relation;
+using DataRabbit.DBAccessing.Mapping;
 
-namespace DataRabbit.Application
+namespace DataRabbit.DBAccessing.Application
 {
     /// <summary>
     /// 支持事务的数据访问域。必须Dispose.
@@ -41,6 +41,17 @@ namespace DataRabbit.Application
                 connection.Open();
                 transaction = connection.BeginTransaction();
             }
+        }
+
+        /// <summary>
+        /// Told which tables this scope's work touched (LogBusinessOrder).
+        /// </summary>
+        private IDBOperationLogger logger;
+
+        public TransactionScope(IDataAccesser accesser, bool enableTransaction, IDBOperationLogger logger)
+            : this(accesser, enableTransaction)
+        {
+            this.logger = logger;
         }
 
         private bool committed = false;
@@ -117,7 +128,12 @@ namespace DataRabbit.Application
 
         public IOrmAccesser<TEntity> NewOrmAccesser<TEntity>()
         {
-            return dataAccesser.GetOrmAccesser<TEntity>(this.transaction);
+            return this.NewOrmAccesser<TEntity>(IsolationLevel.ReadCommitted);
+        }
+
+        public IOrmAccesser<TEntity> NewOrmAccesser<TEntity>(IsolationLevel isoLevel)
+        {
+            return dataAccesser.GetOrmAccesser<TEntity>(this.transaction, isoLevel, null);
         }
 
         public ISPAccesser NewSPAccesser()

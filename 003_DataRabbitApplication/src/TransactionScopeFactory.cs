@@ -1,5 +1,8 @@
-using DataRabbit.Core;
-using DataRabbit.ORM.Mapping;
+using DataRabbit.DBAccessing;
+using DataRabbit.DBAccessing.Core;
+using DataRabbit.DBAccessing.Application;
+using DataRabbit.DBAccessing.Mapping;
+using DataRabbit.DBAccessing.Relation;
 
 namespace DataRabbit.Application
 {

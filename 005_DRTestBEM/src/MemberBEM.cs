@@ -92,7 +92,7 @@ namespace DRTest.BEM
 
             // Sets Enabled on every member whose UserLevel equals the enum's integer value,
             // without loading the entities first.
-            oa.Update(new ColumnUpdating("Enabled", enabled), new Filter("UserLevel", (int)level));
+            oa.Update(new ColumnItem("Enabled", enabled), new Filter("UserLevel", (int)level));
         }
         #endregion
     }

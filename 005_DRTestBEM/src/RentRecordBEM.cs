@@ -57,7 +57,7 @@ namespace DRTest.BEM
             // Counts the member's loans in the half-open day [date 00:00, next day 00:00), so a
             // loan at exactly midnight belongs to the later day only. Uses ReadUncommitted, so
             // loans inserted by a still-open transaction are counted too.
-            return oa.GetAggregateValue<int>(AggregateQueryType.Count, null, new Filter("MemberID", memberID), new Filter("RentTime", date.ToDateTime(), ComparisonOperators.GreatEqualThan), new Filter("RentTime", date.AddDays(1).ToDateTime(), ComparisonOperators.Less));
+            return oa.GetAggregateValue<int>(AggregateQueryType.Count, null, new Filter("MemberID", memberID), new Filter("RentTime", date.ToDateTime(), ComparisonOperators.NotLessThan), new Filter("RentTime", date.AddDays(1).ToDateTime(), ComparisonOperators.Less));
         }
 		
         /// <summary>
@@ -84,7 +84,7 @@ namespace DRTest.BEM
 
             // Same half-open day window as the count: records from 00:00 of date up to but
             // excluding 00:00 of the next day.
-            return oa.GetMuch(new Filter("RentTime", date.ToDateTime(), ComparisonOperators.GreatEqualThan), new Filter("RentTime", date.AddDays(1).ToDateTime(), ComparisonOperators.Less));
+            return oa.GetMuch(new Filter("RentTime", date.ToDateTime(), ComparisonOperators.NotLessThan), new Filter("RentTime", date.AddDays(1).ToDateTime(), ComparisonOperators.Less));
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace DRTest.BEM
             DateTime today = new DateTime(now.Year, now.Month, now.Day);
             // Only a lower bound is given, so records stamped later than today would also match;
             // each member ID is listed once.
-            return oa.GetDistinctList<string>("MemberID", new Filter("RentTime", today, ComparisonOperators.GreatEqualThan));
+            return oa.GetDistinctList<string>("MemberID", new Filter("RentTime", today, ComparisonOperators.NotLessThan));
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace DRTest.BL
 
         public LoginResult Login(string memberID, string passwordMD5)
         {
-            LoginResult result = LoginResult.Success;
+            LoginResult result = LoginResult.Succeed;
             using (TransactionScope ts = this.transactionScopeFactory.NewTransactionScope())
             {
                 MemberBEM bem = new MemberBEM(ts);
@@ -46,19 +46,19 @@ namespace DRTest.BL
                 Member member = bem.Get(memberID);
                 if (null == member)
                 {
-                    result = LoginResult.MemberIDNotExist;
+                    result = LoginResult.MemberNotExist;
                 }
                 else if (member.Password != passwordMD5)
                 {
-                    result = LoginResult.WrongPassword;
+                    result = LoginResult.PasswordError;
                 }
                 else if (false == member.Enabled)
                 {
-                    result = LoginResult.Disabled;
+                    result = LoginResult.MemberDisabled;
                 }
                 else
                 {
-                    result = LoginResult.Success;
+                    result = LoginResult.Succeed;
                     // Only a successful login updates the record; failed attempts leave
                     // LastLoginTime unchanged.
                     member.LastLoginTime = DateTime.Now;
@@ -72,7 +72,7 @@ namespace DRTest.BL
 
         public RegisterResult Register(string memberID, string name, string passwordMD5, UserLevel level)
         {
-            RegisterResult result = RegisterResult.Success;
+            RegisterResult result = RegisterResult.Succeed;
             using (TransactionScope ts = this.transactionScopeFactory.NewTransactionScope())
             {
                 MemberBEM bem = new MemberBEM(ts);
@@ -81,13 +81,13 @@ namespace DRTest.BL
                 Member member = bem.Get(memberID);
                 if (null != member)
                 {
-                    result = RegisterResult.MemberIDAlreadyExists;
+                    result = RegisterResult.MemberIDAlreadyExist;
                 }
                 else
                 {
                     Member newMember = new Member(memberID, name, passwordMD5, level);
                     bem.Insert(newMember);
-                    result = RegisterResult.Success;
+                    result = RegisterResult.Succeed;
                 }
                 ts.Commit();
             }

@@ -47,7 +47,7 @@ namespace DRTest.BL
 
         public RentBookResult RentBook(string memberID, string bookID)
         {
-            RentBookResult result = RentBookResult.Success;
+            RentBookResult result = RentBookResult.Succeed;
             using (TransactionScope ts = this.transactionScopeFactory.NewTransactionScope())
             {
                 MemberBEM memberBEM = new MemberBEM(ts);
@@ -70,7 +70,7 @@ namespace DRTest.BL
                     // rentals.
                     if (count >= this.maxRentCountPerDay)
                     {
-                        result = RentBookResult.OverRentMaxCountPerDay;
+                        result = RentBookResult.RentCountLimited;
                     }
                     else
                     {

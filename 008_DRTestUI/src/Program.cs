@@ -4,7 +4,7 @@ using DataRabbit.DBAccessing;
 using DataRabbit.DBAccessing.Application;
 using DRTest.BL;
 using DRTest.BLInterface;
-using DataRabbit.DBAccessing.DataMapping;
+using DataRabbit;
 
 namespace DRTest.UI
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using DataRabbit.ORM;
+using DataRabbit.DBAccessing.ORM;
 using ESBasic.Helpers;
 
-namespace DataRabbit.Core
+namespace DataRabbit.DBAccessing.Core
 {
     /// <summary>
     /// Maps each database kind to an accessor type that is built by reflection. The static
@@ -62,7 +62,12 @@ namespace DataRabbit.Core
         /// <param name="config"></param>
         /// <param name="useEmit"></param>
         /// <returns></returns>
-        public static IDataAccesser CreateDataAccesser(DataConfiguration config, bool useEmit, IDBOperationLogger dBExceptionFilter)
+        public static IDataAccesser CreateDataAccesser(DataConfiguration config, bool useEmit)
+        {
+            return CreateDataAccesser(config, useEmit, null, null);
+        }
+
+        public static IDataAccesser CreateDataAccesser(DataConfiguration config, bool useEmit, IDBOperationLogger dBExceptionFilter, DataRabbit.DBAccessing.Schema.DataBaseSchema dbSchema)
         {
             // An unregistered kind returns null instead of throwing.
             if (!DicADOType.ContainsKey(config.DataBaseType))
@@ -73,11 +78,12 @@ namespace DataRabbit.Core
             Type type = DicADOType[config.DataBaseType];
 
             // The type needs a public constructor taking (DataConfiguration, bool,
-            // IDBOperationLogger) in that order, or CreateInstance throws.
-            object[] paraArray = new object[3];
+            // IDBOperationLogger, DataBaseSchema) in that order, or CreateInstance throws.
+            object[] paraArray = new object[4];
             paraArray[0] = config;
             paraArray[1] = useEmit;
             paraArray[2] = dBExceptionFilter;
+            paraArray[3] = dbSchema;
 
             IDataAccesser ado =  (IDataAccesser)Activator.CreateInstance(type,paraArray);
             

@@ -1,7 +1,7 @@
 using System.Data;
 using ESBasic;
 
-namespace DataRabbit.Core
+namespace DataRabbit.DBAccessing.Core
 {
     /// <summary>
     /// IDBCommand的执行者

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 
-namespace DataRabbit.Core
+namespace DataRabbit.DBAccessing.Core
 {
     /// <summary>
     /// 数据库操作异常记录器接口

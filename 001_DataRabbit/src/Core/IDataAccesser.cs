@@ -4,14 +4,13 @@ using System.Data.OleDb;
 using System.Data.Odbc;
 
 using ESBasic;
-using DataRabbit.Entity;
-using DataRabbit.ORM;
-using DataRabbit.ORM.Mapping;
-using DataRabbit.Relation;
-using DataRabbit.Schema;
+using DataRabbit.DBAccessing.ORM;
+using DataRabbit.DBAccessing.Mapping;
+using DataRabbit.DBAccessing.Relation;
+using DataRabbit.DBAccessing.Schema;
 using ESBasic.Helpers;
 
-namespace DataRabbit.Core
+namespace DataRabbit.DBAccessing.Core
 {
     /// <summary>
     /// This is the single entry point for every accessor. Each Get* that takes a transaction works
@@ -24,7 +23,7 @@ namespace DataRabbit.Core
         /// </summary>
         /// <typeparam name="TEntity">必须是继承自EntityBase</typeparam>
         /// <param name="trans">如果不为空,生成的OrmAccesser将位于事务内部. 外部通过trans.Commit(),trans.RolleBack()方法来提交,回滚事务.</param>
-        IOrmAccesser<TEntity> GetOrmAccesser<TEntity>(IDbTransaction trans ,IsolationLevel isoLevel );
+        IOrmAccesser<TEntity> GetOrmAccesser<TEntity>(IDbTransaction trans ,IsolationLevel isoLevel, string sourceTableName);
 
 
         /// <summary>

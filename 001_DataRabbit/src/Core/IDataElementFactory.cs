@@ -1,8 +1,8 @@
 using System;
 using System.Data;
-using DataRabbit.Schema;
+using DataRabbit.DBAccessing.Schema;
 
-namespace DataRabbit.Core
+namespace DataRabbit.DBAccessing.Core
 {
 	/// <summary>
 	/// 数据库操作的工厂类，负责产生所有跟数据库有关的对象
@@ -30,6 +30,6 @@ namespace DataRabbit.Core
         string FormatFiledSafely(string filed);
         IDbDataAdapter BuildAdapterForCommit(string queryStr, IDbConnection conn, IDbTransaction trans);
 
-        IDBOperationLogger DBExceptionFilter { get; }
+        IDBOperationLogger DBOperationLogger { get; }
     }
 }

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 
-using DataRabbit.Core;
+using DataRabbit.DBAccessing.Core;
 
 using ESBasic.Helpers;
 
-namespace DataRabbit.ORM
+namespace DataRabbit.DBAccessing.ORM
 {
     /// <summary>
     /// 保存筛选树的所有信息，包括逻辑关系树、筛选值映射
@@ -46,7 +46,7 @@ namespace DataRabbit.ORM
             }
         }
 
-        public string GetBooleanExpression(DataRabbit.Core.IDataElementFactory eleFactory, ref IDictionary<Filter, string> dic_Filter_paraName, ref int maxParaIndex)
+        public string GetBooleanExpression(DataRabbit.DBAccessing.Core.IDataElementFactory eleFactory, ref IDictionary<Filter, string> dic_Filter_paraName, ref int maxParaIndex)
         {
             // When either part is missing the result is null, not an empty string.
             if (null == this.filterMapping || null == this.logicExpression)

@@ -2,11 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using ESBasic;
 
-using DataRabbit.Core;
-using DataRabbit.Relation;
-using DataRabbit.ORM;
+using DataRabbit.DBAccessing.Core;
+using DataRabbit.DBAccessing.Relation;
+using DataRabbit.DBAccessing.ORM;
 
-namespace DataRabbit.ORM
+namespace DataRabbit.DBAccessing.ORM
 {
     /// <summary>
     /// Loads linked objects for a mapped entity; runs inside the accesser's transaction, so the
@@ -21,7 +21,7 @@ namespace DataRabbit.ORM
     }
 }
 
-namespace DataRabbit.ORM
+namespace DataRabbit.DBAccessing.ORM
 {
     /// <summary>
     /// Each member's description holds the SQL text inserted into the boolean expression, so Like
@@ -49,7 +49,12 @@ namespace DataRabbit.ORM
         [EnumDescription(" like ")]
         Like = 6,
         [EnumDescription(" not like ")]
-        NotLike = 7
+        NotLike = 7,
+        /// <summary>
+        /// The filter's value is a list; the condition holds for any of its items.
+        /// </summary>
+        [EnumDescription(" in ")]
+        In = 8
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using ESBasic;
 
-namespace DataRabbit.ORM
+namespace DataRabbit.DBAccessing.ORM
 {
     /// <summary>
     /// 实体过滤器，用于设置数据库查询，更新等操作的过滤条件
@@ -46,7 +46,7 @@ namespace DataRabbit.ORM
             set { comparisonOperator = value; }
         }
 
-        public string GetBooleanExpression(DataRabbit.Core.IDataElementFactory eleFactory, string paraName)
+        public string GetBooleanExpression(DataRabbit.DBAccessing.Core.IDataElementFactory eleFactory, string paraName)
         {
             string col = eleFactory.FormatFiledSafely(this.ColumnName);
 

@@ -1,9 +1,9 @@
 using System.Data;
 using System.Collections;
 using System.Collections.Generic;
-using DataRabbit.Schema;
+using DataRabbit.DBAccessing.Schema;
 
-namespace DataRabbit.ORM
+namespace DataRabbit.DBAccessing.ORM
 {
     /// <summary>
     /// 创建DbCommand的接口。

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 
-namespace DataRabbit.ORM
+namespace DataRabbit.DBAccessing.ORM
 {
     /// <summary>
     /// Orm的访问器。
@@ -69,6 +69,22 @@ namespace DataRabbit.ORM
         object GetMaxField(string fieldName, IFilterTree conditionTree);
 
         bool IsEntityExistInDB(TEntity entity);
+
+        /// <summary>
+        /// The aggregate of column over the rows that match all conditions; Count ignores column.
+        /// </summary>
+        T GetAggregateValue<T>(AggregateQueryType aggregateType, string column, params Filter[] conditions);
+
+        /// <summary>
+        /// Each distinct value of column among the rows that match all conditions.
+        /// </summary>
+        IList<T> GetDistinctList<T>(string column, params Filter[] conditions);
+
+        /// <summary>
+        /// One page (pageIndex from 0) of the matching rows ordered by orderField; totalCount is
+        /// the number of all matching rows.
+        /// </summary>
+        TEntity[] GetPage(int pageSize, int pageIndex, string orderField, bool ascending, out int totalCount, params Filter[] conditions);
 
         ParentType GetParent<ParentType>(TEntity entity);
 

@@ -1,9 +1,9 @@
-namespace DataRabbit.Relation
+namespace DataRabbit.DBAccessing.Relation
 {
     using System.Collections.Generic;
     using System.Data;
     using DataRabbit;
-    using DataRabbit.Core;
+    using DataRabbit.DBAccessing.Core;
 
     public abstract class BasePagerManager : IPagerManager
     {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Data.OracleClient;
 
-namespace DataRabbit.Relation
+namespace DataRabbit.DBAccessing.Relation
 {
 	/// <summary>
 	/// Summary description for OraclePagerManager.

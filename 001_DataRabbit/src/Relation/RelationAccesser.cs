@@ -1,9 +1,9 @@
-namespace DataRabbit.Relation
+namespace DataRabbit.DBAccessing.Relation
 {
     using System;
     using System.Collections.Generic;
     using System.Data;
-    using DataRabbit.Core;
+    using DataRabbit.DBAccessing.Core;
 
     public class RelationAccesser : BaseTransactionAccesser ,IRelationAccesser, ITransactionAccesser
     {
@@ -13,7 +13,7 @@ namespace DataRabbit.Relation
         public RelationAccesser(IDataElementFactory factory,IDbTransaction trans):base(trans)
 		{
 			this.dataElementFactory = factory;
-		    commandExcuter = new  DataRabbit.Core.CommandExcuter(factory,trans);
+		    commandExcuter = new  DataRabbit.DBAccessing.Core.CommandExcuter(factory,trans);
 		}
 
         #region IRelationAccesser 成员

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using System.Data;
 using ESBasic;
 
-using DataRabbit.Core;
+using DataRabbit.DBAccessing.Core;
 
-namespace DataRabbit.Relation
+namespace DataRabbit.DBAccessing.Relation
 { 
     /// <summary>
     /// 表访问器

@@ -1,8 +1,8 @@
-namespace DataRabbit.Relation
+namespace DataRabbit.DBAccessing.Relation
 {
     using System;
     using DataRabbit;
-    using DataRabbit.Core;
+    using DataRabbit.DBAccessing.Core;
 
     /// <summary>
     /// 适合于当前设计方案的SQL分页程序(就SGL SERVER而言)

@@ -1,10 +1,10 @@
 using System;
-using DataRabbit.ORM;
+using DataRabbit.DBAccessing.ORM;
 using ESBasic.Helpers;
 using System.Data;
 using System.Reflection;
 
-namespace DataRabbit.Schema
+namespace DataRabbit.DBAccessing.Schema
 {
 	/// <summary>
 	/// 用于比较两种DataSchema的工具类
@@ -113,6 +113,15 @@ namespace DataRabbit.Schema
                 schema.AddColumnSchema(columnSchema);
             }
             return schema;
+        }
+
+        /// <summary>
+        /// As DistillSchema(entityType), with pkeyName as the primary key (auto-increased when
+        /// pkeyAutoIncrease).
+        /// </summary>
+        public static DataSchema DistillSchema(Type entityType, string pkeyName, bool pkeyAutoIncrease)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

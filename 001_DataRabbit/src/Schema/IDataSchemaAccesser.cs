@@ -5,9 +5,9 @@ using System.Data.OleDb;
 using ESBasic;
 using ESBasic.Collections;
 
-using DataRabbit.Core;
+using DataRabbit.DBAccessing.Core;
 
-namespace DataRabbit.Schema
+namespace DataRabbit.DBAccessing.Schema
 {
      /// <summary>
     /// 负责数据库架构信息的访问
@@ -37,5 +37,6 @@ namespace DataRabbit.Schema
         IList<string> GetTableNames();
         IList<string> GetViews();
         IList<string> GetTriggers(string table);
+        DataBaseSchema GetCompleteDataBaseSchema();
     }
 }

@@ -1,10 +1,10 @@
-namespace DataRabbit.Schema
+namespace DataRabbit.DBAccessing.Schema
 {
     using System;
     using System.Collections.Generic;
     using System.Data;
     using ESBasic.Helpers;
-    using DataRabbit.Core;
+    using DataRabbit.DBAccessing.Core;
 
     public class OracleSchemaAccesser : BaseSchemaAccesser
     {

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 
-namespace DataRabbit.Schema
+namespace DataRabbit.DBAccessing.Schema
 {
     /// <summary>
     /// 一个表的主键

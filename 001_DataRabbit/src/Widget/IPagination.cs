@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 
 
-using DataRabbit.Relation;
+using DataRabbit.DBAccessing.Relation;
 
 namespace DataRabbit.Widget
 {

@@ -146,6 +146,18 @@ namespace DataRabbit.DBAccessing.Core
 			}
 		}
 
+		public DataRabbit.DBAccessing.ORM.IEntityRelationLoader GetEntityRelationLoader(System.Data.IDbTransaction trans)
+		{
+			return new DataRabbit.DBAccessing.ORM.EntityRelationLoader(this, trans);
+		}
+
+		public DataRabbit.DBAccessing.Relation.IPagerManager GetPagerManager(DataRabbit.DBAccessing.Relation.PagerParameters paras)
+		{
+			DataRabbit.DBAccessing.Relation.IPagerManager pager = this.CreatePagerManager();
+			pager.Initialize(this.dataElementFactory, paras);
+			return pager;
+		}
+
 		public DataRabbit.DBAccessing.Relation.IRelationAccesser GetRelationAccesser(System.Data.IDbTransaction trans)
 		{
 			if (trans == null)
@@ -211,6 +223,7 @@ namespace DataRabbit.DBAccessing.Core
 		protected abstract DataRabbit.DBAccessing.Schema.IDataSchemaAccesser CreateSchemaAccesser(System.Data.IDbTransaction trans, DataRabbit.DBAccessing.Schema.DataBaseSchema dbSchema);
 		protected abstract IDataElementFactory CreateDataElementFactory(int commandTimeoutInSecs, IDBOperationLogger dBExceptionFilter);
 		protected abstract string GetConnectionString(DataConfiguration dataConfig);
+		protected abstract DataRabbit.DBAccessing.Relation.IPagerManager CreatePagerManager();
 		static BaseDataAccesser(){}
 		private System.Collections.Generic.IDictionary<System.Type, System.Collections.Generic.IDictionary<System.Data.IsolationLevel, object>> ormAccesserCache = new System.Collections.Generic.Dictionary<System.Type, System.Collections.Generic.IDictionary<System.Data.IsolationLevel, object>>();
 		private object locker = new object();

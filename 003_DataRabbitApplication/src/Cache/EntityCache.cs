@@ -1,6 +1,7 @@
 using System.Collections.Generic;
-using DataRabbit.ORM;
-using DataRabbit.ORM.Mapping;
+using DataRabbit.DBAccessing.ORM;
+using DataRabbit.DBAccessing.Application;
+using DataRabbit.DBAccessing.Mapping;
 using ESBasic;
 using ESBasic.ObjectManagement.Cache;
 

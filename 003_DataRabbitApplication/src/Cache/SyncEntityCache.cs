@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
-using DataRabbit.ORM;
-using DataRabbit.ORM.Mapping;
+using DataRabbit.DBAccessing.ORM;
+using DataRabbit.DBAccessing.Application;
+using DataRabbit.DBAccessing.Mapping;
 
 namespace DataRabbit.Application.Cache
 {

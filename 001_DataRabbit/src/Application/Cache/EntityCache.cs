@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using DataRabbit.ORM;
+using DataRabbit.DBAccessing.ORM;
 using ESBasic;
-using DataRabbit.Core;
-using ESBasic.ObjectManagement.Managers;
+using DataRabbit.DBAccessing.Core;
+using ESBasic.ObjectManagement.Cache;
 
-namespace DataRabbit.Application.Cache
+namespace DataRabbit.DBAccessing.Application.Cache
 {
     /// <summary>
     /// Read cache without a lock. Refresh builds a new dictionary and then swaps the reference, so

@@ -1,4 +1,4 @@
-namespace DataRabbit.Application.Cache
+namespace DataRabbit.DBAccessing.Application.Cache
 {
     public interface ICachedEntity<TPKey>
 	{

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using DataRabbit.ORM;
+using DataRabbit.DBAccessing.ORM;
 using ESBasic;
-using ESBasic.ObjectManagement.Managers;
+using ESBasic.ObjectManagement.Cache;
 
-namespace DataRabbit.Application.Cache
+namespace DataRabbit.DBAccessing.Application.Cache
 {
     /// <summary>
     /// 应用程序中的缓存实体对象的缓存容器。

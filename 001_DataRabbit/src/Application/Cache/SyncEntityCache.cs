@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using DataRabbit.ORM;
+using DataRabbit.DBAccessing.ORM;
 
-namespace DataRabbit.Application.Cache
+namespace DataRabbit.DBAccessing.Application.Cache
 {
     /// <summary>
     /// Keeps every row of the entity's table in memory behind one lock. Each write goes to the

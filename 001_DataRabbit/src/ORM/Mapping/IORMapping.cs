@@ -1,6 +1,6 @@
 using System.Data;
 
-namespace DataRabbit.ORM.Mapping
+namespace DataRabbit.DBAccessing.Mapping
 {
     public interface IORMapping<TEntity>
     {

@@ -1,6 +1,6 @@
-using DataRabbit.ORM;
+using DataRabbit.DBAccessing.ORM;
 
-namespace DataRabbit.ORM.Mapping
+namespace DataRabbit.DBAccessing.Mapping
 {
     /// <summary>
     /// 用于保存EntityType与ORMapping信息的容器。
@@ -11,5 +11,10 @@ namespace DataRabbit.ORM.Mapping
         /// 获得正确的ORMapping。
         /// </summary>
         IORMapping<TEntity> GetORMapping<TEntity>();
+
+        /// <summary>
+        /// The mapping built from the given schema.
+        /// </summary>
+        IORMapping<TEntity> GetORMapping<TEntity>(DataRabbit.DBAccessing.Schema.DataSchema schema);
     }
 }

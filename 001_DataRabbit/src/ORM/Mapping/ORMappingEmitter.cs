@@ -4,12 +4,12 @@ using System.Reflection;
 using System.Reflection.Emit;
 using ESBasic.Emit;
 using ESBasic.Helpers;
-using DataRabbit.Schema;
+using DataRabbit.DBAccessing.Schema;
 using DataRabbit;
 using ESBasic;
 using System.Collections.Generic;
 
-namespace DataRabbit.ORM.Mapping
+namespace DataRabbit.DBAccessing.Mapping
 {
 	public class ORMappingEmitter
 	{

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Data;
 
-using DataRabbit.ORM.Mapping;
-using DataRabbit.Relation;
+using DataRabbit.DBAccessing.Mapping;
+using DataRabbit.DBAccessing.Relation;
 
 using ESBasic;
 using ESBasic.Helpers;
@@ -21,11 +21,11 @@ namespace DataRabbit.ORM.Mapping
         /// </summary>
         private IList<string> blobColumnList = new List<string>();//需要在fill的时候，直接load的字段.
 
-        public ReflectionORMapping(DataRabbit.Schema.IDataSchemaAccesser dataSchemaAccesser)
+        public ReflectionORMapping(DataRabbit.DBAccessing.Schema.IDataSchemaAccesser dataSchemaAccesser)
         {
             // The schema is looked up by the simple class name of TEntity, so the entity class
             // must be named exactly like its table.
-            DataRabbit.Schema.DataSchema dataSchema = dataSchemaAccesser.GetDataSchema(TypeHelper.GetClassSimpleName(typeof(TEntity)));
+            DataRabbit.DBAccessing.Schema.DataSchema dataSchema = dataSchemaAccesser.GetDataSchema(TypeHelper.GetClassSimpleName(typeof(TEntity)));
 
             //---------------AutoIncreaseColumn 名称-------------------
             this.autoIncreasedColumnName = dataSchema.AutoIncreasedColumn;

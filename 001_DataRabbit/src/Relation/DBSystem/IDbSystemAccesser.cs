@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace DataRabbit.Relation.DBSystem
+namespace DataRabbit.DBAccessing.Relation.DBSystem
 {
     /// <summary>
     /// Works on whole databases rather than tables, and is not tied to a transaction.

@@ -1,0 +1,8 @@
+// Part of the ESBasic base library used by the DataRabbit parts.
+namespace ESBasic
+{
+    /// <summary>
+    /// 无参数、无返回值的回调，例如缓存刷新完成的通知。
+    /// </summary>
+    public delegate void CbSimple();
+}
