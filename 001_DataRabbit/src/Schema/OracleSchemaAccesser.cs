@@ -86,9 +86,9 @@ namespace DataRabbit.DBAccessing.Schema
                 for (int i = 0; i < info1.Tables[0].Rows.Count; i++)
                 {
                     ForeignKey foreignkey = new ForeignKey();
-                    foreignkey.Name = info1.Tables[0].Rows[0][3].ToString();
-                    foreignkey.ParentPKey = info2.Tables[0].Rows[0][3].ToString();
-                    foreignkey.ParentTable = info2.Tables[0].Rows[0][2].ToString();
+                    foreignkey.Name = info1.Tables[0].Rows[i][3].ToString();
+                    foreignkey.ParentPKey = info2.Tables[0].Rows[i][3].ToString();
+                    foreignkey.ParentTable = info2.Tables[0].Rows[i][2].ToString();
                     result.AddForeignKey(foreignkey);
                 }
             }
