@@ -48,6 +48,11 @@ namespace DataRabbit.DBAccessing.Application
         /// </summary>
         private IDBOperationLogger logger;
 
+        /// <summary>
+        /// The tables of the ORM and table accessers handed out, each once, in the order first met.
+        /// </summary>
+        private System.Collections.Generic.IList<string> tableList = new System.Collections.Generic.List<string>();
+
         public TransactionScope(IDataAccesser accesser, bool enableTransaction, IDBOperationLogger logger)
             : this(accesser, enableTransaction)
         {
@@ -112,7 +117,12 @@ namespace DataRabbit.DBAccessing.Application
         public void Dispose()
         {
             // Any scope left without a Commit is rolled back here, so callers must Commit before
-            // the using block ends or their changes are lost.
+            // the using block ends or their changes are lost. Only work that stays (committed, or
+            // done without a transaction) goes to the logger.
+            if (this.logger != null && (this.transaction == null || this.committed))
+            {
+                this.logger.LogBusinessOrder(this.tableList);
+            }
             this.Rollback();
             GC.SuppressFinalize(this);
         }
@@ -133,7 +143,9 @@ namespace DataRabbit.DBAccessing.Application
 
         public IOrmAccesser<TEntity> NewOrmAccesser<TEntity>(IsolationLevel isoLevel)
         {
-            return dataAccesser.GetOrmAccesser<TEntity>(this.transaction, isoLevel, null);
+            IOrmAccesser<TEntity> accesser = dataAccesser.GetOrmAccesser<TEntity>(this.transaction, isoLevel, null);
+            this.AddTable(accesser.TableName);
+            return accesser;
         }
 
         public ISPAccesser NewSPAccesser()
@@ -143,7 +155,16 @@ namespace DataRabbit.DBAccessing.Application
 
         public ITableAccesser NewTableAccesser(string table)
         {
+            this.AddTable(table);
             return dataAccesser.GetTableAccesser(table, this.transaction);
+        }
+
+        private void AddTable(string table)
+        {
+            if (!this.tableList.Contains(table))
+            {
+                this.tableList.Add(table);
+            }
         }
 
         public IEntityRelationLoader NewEntityRelationLoader()

@@ -49,6 +49,16 @@ namespace DataRabbit.DBAccessing.ORM
         public string GetBooleanExpression(DataRabbit.DBAccessing.Core.IDataElementFactory eleFactory, string paraName)
         {
             string col = eleFactory.FormatFiledSafely(this.ColumnName);
+            if (this.ComparisonOperator == ComparisonOperators.In)
+            {
+                // One parameter per item of the list: paraName_0, paraName_1, ...
+                System.Collections.Generic.IList<string> paras = new System.Collections.Generic.List<string>();
+                foreach (object item in (System.Collections.IEnumerable)this.ColumnValue)
+                {
+                    paras.Add(eleFactory.ParameterPrefix + paraName + "_" + paras.Count);
+                }
+                return string.Format("{0}{1}({2})", col, EnumDescription.GetFieldText(ComparisonOperator), string.Join(",", paras));
+            }
 
             return string.Format("{0}{1}{2}{3}", new object[] { col, EnumDescription.GetFieldText(ComparisonOperator), eleFactory.ParameterPrefix, paraName });
         }        

@@ -28,6 +28,11 @@ namespace DataRabbit.DBAccessing.ORM
         IDbCommand CreateQueryCommand(IFilterTree conditionTree, DataSchema schema, string tableName, IsolationLevel isoLevel, params string[] columns);
 
         /// <summary>
+        /// One page (pageIndex from 0) of the rows that match conditionTree, ordered by orderField.
+        /// </summary>
+        IDbCommand CreatePageQueryCommand(IFilterTree conditionTree, DataSchema schema, string tableName, IsolationLevel isoLevel, int pageSize, int pageIndex, string orderField, bool ascending);
+
+        /// <summary>
         /// maxField names the column whose maximum is read over rows that match tree.
         /// </summary>
         IDbCommand CreateQueryMaxCommand(IFilterTree tree, DataSchema schema, string tableName, string maxField);

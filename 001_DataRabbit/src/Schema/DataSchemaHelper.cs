@@ -121,7 +121,15 @@ namespace DataRabbit.DBAccessing.Schema
         /// </summary>
         public static DataSchema DistillSchema(Type entityType, string pkeyName, bool pkeyAutoIncrease)
         {
-            throw new NotImplementedException();
+            DataSchema schema = DistillSchema(entityType);
+            // A null pkeyName matches no column, so no key is marked.
+            ColumnSchema pkey = schema.GetColumnSchema(pkeyName);
+            if (pkey != null)
+            {
+                pkey.IsPrimaryKey = true;
+                pkey.AutoIncreased = pkeyAutoIncrease;
+            }
+            return schema;
         }
 
         /// <summary>
