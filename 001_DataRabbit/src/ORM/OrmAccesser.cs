@@ -72,8 +72,12 @@ namespace DataRabbit.DBAccessing.ORM
             {
                 this.Check(entityList[i], DataAccessType.Insert);
                 IDbCommand insertCommand = this.commandCreator.CreateInsertCommand<TEntity>(this.tableName, this.dataSchema, entityList[i]);
-                IDataParameter[] paras = new IDataParameter[insertCommand.Parameters.Count];
-                insertCommand.Parameters.CopyTo(paras, 0);
+                IList<IDataParameter> paras = new List<IDataParameter>();
+                foreach (IDataParameter para in insertCommand.Parameters)
+                {
+                    paras.Add(para);
+                }
+
                 insertCommand.Parameters.Clear();
                 foreach (IDataParameter para in paras)
                 {
