@@ -62,7 +62,12 @@ namespace DataRabbit.Tests.Orm
 
         public OrmTests()
         {
-            StandIn.Prepare(DbName);
+            // Each test starts from an empty stand-in database in this process's temp folder.
+            string dir = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable(DataRabbit.Stubs.StandInDatabases.FolderVariable, dir);
+            DataRabbit.Stubs.StandIn.Register();
+            File.Delete(DataRabbit.Stubs.StandInDatabases.PathOf(DbName));
             this.factory = this.NewFactory(true);
             using (TransactionScope scope = this.factory.NewTransactionScope())
             {
@@ -73,10 +78,10 @@ namespace DataRabbit.Tests.Orm
                 ra.DoCommand("create table OrmNote(ID int not null primary key, Text nvarchar(20) null, Stars int not null)");
                 ra.DoCommand("insert into OrmMember(ID, Name, Level) values('m1', 'Ann', 1)");
                 ra.DoCommand("insert into OrmMember(ID, Name, Level) values('m2', 'Bob', 2)");
-                ra.DoCommand("insert into OrmMember(ID, Name, Level, Photo) values('m3', 'Cid', 2, 0x0102)");
                 ra.DoCommand("insert into OrmRent(MemberID, Returned) values('m1', 0)");
                 ra.DoCommand("insert into OrmRent(MemberID, Returned) values('m1', 1)");
                 ra.DoCommand("insert into OrmMemberArchive(ID, Name, Level) values('a1', 'Old', 9)");
+                scope.NewOrmAccesser<OrmMember>().Insert(new OrmMember { ID = "m3", Name = "Cid", Level = 2, Photo = new byte[] { 1, 2 } });
             }
         }
 
