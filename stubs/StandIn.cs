@@ -10,7 +10,7 @@ namespace DataRabbit.Stubs
         public static void Register()
         {
             DataAccesserFactory.Register(DataBaseType.SqlServer, typeof(StandInSqlAccesser));
-            // The Oracle stand-in (StandInOracleAccesser) is registered here too, by its developer.
+            DataAccesserFactory.Register(DataBaseType.Oracle, typeof(StandInOracleAccesser));
         }
     }
 }

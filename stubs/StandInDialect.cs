@@ -9,6 +9,7 @@ namespace DataRabbit.Stubs
     public abstract class StandInDialect
     {
         public static readonly StandInDialect SqlServer = new SqlServerDialect();
+        public static readonly StandInDialect Oracle = new OracleDialect();
 
         /// <summary>The database (file) name that a connection string of this dialect names.</summary>
         public abstract string DatabaseNameOf(string connectionString);

@@ -96,7 +96,7 @@ namespace DataRabbit.DBAccessing.Core
         public object ConvertToLocalDbType(Type t)
         {
             if (t.IsEnum) { return OracleType.Int32; }
-            if (t == typeof(string)) { return OracleType.NVarChar; }
+            if (t == typeof(string)) { return OracleType.VarChar; }
             if (t == typeof(int)) { return OracleType.Int32; }
             if (t == typeof(long)) { return OracleType.Number; }
             if (t == typeof(short)) { return OracleType.Int16; }
@@ -109,7 +109,7 @@ namespace DataRabbit.DBAccessing.Core
             if (t == typeof(byte[])) { return OracleType.Raw; }
             if (t == typeof(Guid)) { return OracleType.Raw; }
             if (t == typeof(char)) { return OracleType.NChar; }
-            return OracleType.NVarChar;
+            return OracleType.VarChar;
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace DataRabbit.DBAccessing.Core
         public string ConvertToLocalDbTypeString(Type t)
         {
             if (t.IsEnum || t == typeof(int)) { return "number(10)"; }
-            if (t == typeof(string)) { return "nvarchar2"; }
+            if (t == typeof(string)) { return "varchar2"; }
             if (t == typeof(long)) { return "number(19)"; }
             if (t == typeof(short)) { return "number(5)"; }
             if (t == typeof(byte)) { return "number(3)"; }
@@ -130,7 +130,7 @@ namespace DataRabbit.DBAccessing.Core
             if (t == typeof(byte[])) { return "raw"; }
             if (t == typeof(Guid)) { return "raw(16)"; }
             if (t == typeof(char)) { return "nchar"; }
-            return "nvarchar2(2000)";
+            return "varchar2(4000)";
         }
 
         /// <summary>

@@ -1,0 +1,78 @@
+// Stands in for Oracle behind the project's own OracleAccesser: the accesser and its element
+// factory are the project's, except that connections, commands, adapters and parameters are the
+// SQLite stand-in's (with the Oracle dialect). Every dialect member (":" prefix, quoting, sequence
+// clause, type mapping) stays the project's OracleElementFactory's.
+using System;
+using System.Data;
+using DataRabbit.DBAccessing;
+using DataRabbit.DBAccessing.Core;
+using DataRabbit.DBAccessing.Schema;
+
+namespace DataRabbit.Stubs
+{
+    public class StandInOracleAccesser : OracleAccesser
+    {
+        public StandInOracleAccesser(DataConfiguration config) : base(config) { }
+        public StandInOracleAccesser(DataConfiguration config, bool useEmit) : base(config, useEmit) { }
+        public StandInOracleAccesser(DataConfiguration config, bool useEmit, IDBOperationLogger logger) : base(config, useEmit, logger) { }
+        public StandInOracleAccesser(DataConfiguration config, bool useEmit, IDBOperationLogger logger, DataBaseSchema dbSchema) : base(config, useEmit, logger, dbSchema) { }
+        public StandInOracleAccesser(string connStr, int commandTimeoutInSecs, bool useEmit, IDBOperationLogger logger) : base(connStr, commandTimeoutInSecs, useEmit, logger) { }
+        public StandInOracleAccesser(string connStr, int commandTimeoutInSecs, bool useEmit, IDBOperationLogger logger, DataBaseSchema dbSchema)
+            : base(connStr, commandTimeoutInSecs, useEmit, logger, dbSchema) { }
+
+        protected override IDataElementFactory CreateDataElementFactory(int commandTimeoutInSecs, IDBOperationLogger logger)
+        {
+            return new StandInOracleElementFactory(this.connectString, commandTimeoutInSecs, logger);
+        }
+    }
+
+    public class StandInOracleElementFactory : OracleElementFactory
+    {
+        private readonly int commandTimeoutInSecs;
+
+        public StandInOracleElementFactory(string connStr, int commandTimeoutInSecs, IDBOperationLogger logger)
+            : base(connStr, commandTimeoutInSecs, logger)
+        {
+            this.commandTimeoutInSecs = commandTimeoutInSecs;
+        }
+
+        public override IDbCommand NewCommand()
+        {
+            StandInCommand command = new StandInCommand();
+            command.CommandTimeout = this.commandTimeoutInSecs;
+            return command;
+        }
+
+        public override IDbConnection NewConnection(string conStr)
+        {
+            return new StandInConnection(StandInDialect.Oracle, conStr);
+        }
+
+        public override IDbDataAdapter NewDataAdapter()
+        {
+            return new StandInDataAdapter();
+        }
+
+        /// <summary>As the project's factory: the name gets the ":" prefix when it lacks it.</summary>
+        public override IDbDataParameter NewParameter(string paraName, object paraValue, ParameterDirection direction, Type paraType, string sourceColumn)
+        {
+            StandInParameter para = new StandInParameter(paraName.StartsWith(this.ParameterPrefix) ? paraName : this.ParameterPrefix + paraName, paraValue ?? DBNull.Value);
+            para.Direction = direction;
+            if (sourceColumn != null) para.SourceColumn = sourceColumn;
+            return para;
+        }
+
+        /// <summary>An adapter whose insert / update / delete commands a StandInCommandBuilder writes
+        /// at its first Update.</summary>
+        public override IDbDataAdapter BuildAdapterForCommit(string queryStr, IDbConnection conn, IDbTransaction trans)
+        {
+            StandInCommand select = (StandInCommand)this.NewCommand();
+            select.CommandText = queryStr;
+            select.Connection = (StandInConnection)conn;
+            select.Transaction = (StandInTransaction)trans;
+            StandInDataAdapter adapter = new StandInDataAdapter(select);
+            new StandInCommandBuilder(adapter);
+            return adapter;
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using DataRabbit.DBAccessing;
+using DataRabbit.DBAccessing.Application;
+using DataRabbit.DBAccessing.Core;
+using DataRabbit.DBAccessing.ORM;
+using DataRabbit.DBAccessing.Relation;
+using DataRabbit.DBAccessing.Schema;
+using Xunit;
+
+namespace DataRabbit.Tests.Oracle
+{
+    /// <summary>OracleClient gives NUMBER columns as decimal, and the emitted mapping unboxes them
+    /// into the property's type.</summary>
+    public class ORABOOK
+    {
+        public decimal ID { get; set; }
+        public string NAME { get; set; }
+        public decimal PRICE { get; set; }
+    }
+
+    public class OracleTests
+    {
+        private const string DbName = "OracleTests";
+        private readonly IDataAccesser accesser;
+        private readonly IDataSchemaAccesser schemaAccesser;
+
+        public OracleTests()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable(DataRabbit.Stubs.StandInDatabases.FolderVariable, dir);
+            DataRabbit.Stubs.StandIn.Register();
+            File.Delete(DataRabbit.Stubs.StandInDatabases.PathOf(DbName));
+            DataConfiguration config = new DataConfiguration(DataBaseType.Oracle, null, "scott", "tiger", null, DbName);
+            this.accesser = DataAccesserFactory.CreateDataAccesser(config, true);
+            this.schemaAccesser = this.accesser.GetDataSchemaAccesser(null);
+
+            // Oracle keeps unquoted names in upper case, so the tables are named so.
+            this.schemaAccesser.CreateTable("ORAAUTHOR", Table(Column("ID", typeof(int), 0, false, true)), false);
+            this.schemaAccesser.CreateTable("ORASHELF", Table(Column("ID", typeof(int), 0, false, true)), false);
+            DataSchema book = Table(Column("ID", typeof(int), 0, false, true), Column("NAME", typeof(string), 40, false, false),
+                Column("PRICE", typeof(decimal), 0, true, false), Column("LENT", typeof(bool), 0, true, false),
+                Column("AUTHORID", typeof(int), 0, true, false), Column("SHELFID", typeof(int), 0, true, false));
+            book.ColumnSchemaList[0].AutoIncreased = true;
+            book.AddForeignKey(new ForeignKey { Name = "AUTHORID", ParentTable = "ORAAUTHOR", ParentPKey = "ID" });
+            book.AddForeignKey(new ForeignKey { Name = "SHELFID", ParentTable = "ORASHELF", ParentPKey = "ID" });
+            this.schemaAccesser.CreateTable("ORABOOK", book, true);
+        }
+
+        private static DataSchema Table(params ColumnSchema[] columns)
+        {
+            DataSchema schema = new DataSchema();
+            foreach (ColumnSchema column in columns)
+            {
+                schema.AddColumnSchema(column);
+            }
+            return schema;
+        }
+
+        private static ColumnSchema Column(string name, Type type, int maxLength, bool allowNull, bool pkey)
+        {
+            return new ColumnSchema(name, type) { MaxLength = maxLength, AllowNull = allowNull, IsPrimaryKey = pkey };
+        }
+
+        private void InsertBooks(int count)
+        {
+            using (TransactionScope scope = new TransactionScope(this.accesser, true))
+            {
+                IOrmAccesser<ORABOOK> orm = scope.NewOrmAccesser<ORABOOK>();
+                for (int i = 1; i <= count; i++)
+                {
+                    orm.Insert(new ORABOOK { NAME = "b" + i, PRICE = i + 0.5m });
+                }
+                scope.Commit();
+            }
+        }
+
+        [Fact]
+        public void GetDataSchema_reads_back_types_lengths_nullability_comments_and_keys()
+        {
+            this.accesser.GetRelationAccesser(null).DoCommand("COMMENT ON COLUMN ORABOOK.NAME IS 'the book''s name'");
+
+            DataSchema schema = this.schemaAccesser.GetDataSchema("ORABOOK");
+
+            Assert.Equal(new[] { "ID", "NAME", "PRICE", "LENT", "AUTHORID", "SHELFID" }, schema.ColumnSchemaList.Select(c => c.ColumnName));
+            Assert.Equal(new[] { typeof(int), typeof(string), typeof(decimal), typeof(bool), typeof(int), typeof(int) }, schema.ColumnSchemaList.Select(c => c.ColumnType));
+            Assert.Equal(new[] { "ID" }, schema.PKeyList);
+            ColumnSchema name = schema.GetColumnSchema("NAME");
+            Assert.Equal(40, name.MaxLength);
+            Assert.False(name.AllowNull);
+            Assert.True(schema.GetColumnSchema("PRICE").AllowNull);
+            Assert.Equal("the book's name", name.Comment);
+            Assert.Equal("", schema.GetColumnSchema("PRICE").Comment);
+            // Each foreign key names its own column and parent.
+            Assert.Equal(new[] { "AUTHORID ORAAUTHOR ID", "SHELFID ORASHELF ID" },
+                schema.ForeignKeyList.Select(f => f.Name + " " + f.ParentTable + " " + f.ParentPKey));
+        }
+
+        [Fact]
+        public void Tables_views_and_the_trigger_of_the_auto_increased_column_are_listed()
+        {
+            this.accesser.GetRelationAccesser(null).DoCommand("create view ORABOOKVIEW as select ID, NAME from ORABOOK");
+
+            Assert.Equal(new[] { "ORAAUTHOR", "ORASHELF", "ORABOOK" }, this.schemaAccesser.GetTableNames());
+            Assert.Equal(new[] { "ORABOOKVIEW" }, this.schemaAccesser.GetViews());
+            Assert.Equal(new[] { "TRG_ORABOOK_ID" }, this.schemaAccesser.GetTriggers("ORABOOK"));
+            Assert.Empty(this.schemaAccesser.GetTriggers("ORASHELF"));
+        }
+
+        [Fact]
+        public void Orm_inserts_updates_queries_and_deletes_in_a_transaction_scope()
+        {
+            // The trigger gives ID from the sequence, whatever the insert gave.
+            this.InsertBooks(2);
+
+            using (TransactionScope scope = new TransactionScope(this.accesser, true))
+            {
+                IOrmAccesser<ORABOOK> orm = scope.NewOrmAccesser<ORABOOK>();
+                IList<ORABOOK> books = orm.GetMuch(new Filter("PRICE", 2m, ComparisonOperators.Greater));
+                Assert.Equal(new[] { 2m }, books.Select(b => b.ID));
+                books[0].NAME = "renamed";
+                orm.Update(books[0]);
+                orm.Delete(orm.GetOne(new Filter("ID", 1m, ComparisonOperators.Equal)));
+                scope.Commit();
+            }
+
+            using (TransactionScope scope = new TransactionScope(this.accesser, false))
+            {
+                Assert.Equal(new[] { "2 renamed 2.5" }, scope.NewOrmAccesser<ORABOOK>().GetAll().Select(b => b.ID + " " + b.NAME + " " + b.PRICE));
+            }
+        }
+
+        [Fact]
+        public void Pager_pages_through_all_rows_or_the_rows_of_its_where_clause()
+        {
+            this.InsertBooks(25);
+
+            IPagerManager all = this.accesser.GetPagerManager(new PagerParameters("ORABOOK", "ID", null, null, null, 10, 0, true));
+            Assert.Equal(25, all.ItemCount);
+            Assert.Equal(3, all.PageCount);
+            List<decimal> ids = new List<decimal>();
+            for (int i = 0; i < all.PageCount; i++)
+            {
+                ids.AddRange(all.GetPage(i).Rows.Cast<DataRow>().Select(r => (decimal)r["ID"]));
+            }
+            Assert.Equal(Enumerable.Range(1, 25).Select(i => (decimal)i), ids);
+
+            IPagerManager some = this.accesser.GetPagerManager(new PagerParameters("ORABOOK", "ID", new[] { "ID", "NAME" }, new[] { null, "TITLE" }, "where PRICE > 21", 10, 0, true));
+            Assert.Equal(5, some.ItemCount);
+            DataTable page = some.GetPage(0);
+            Assert.Equal(new[] { "ID", "TITLE" }, page.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new[] { "b21", "b22", "b23", "b24", "b25" }, page.Rows.Cast<DataRow>().Select(r => (string)r["TITLE"]));
+        }
+    }
+}
