@@ -11,6 +11,7 @@ using DataRabbit.DBAccessing.Core;
 using DataRabbit.DBAccessing.Mapping;
 using DataRabbit.DBAccessing.Relation;
 using DataRabbit.DBAccessing.Schema;
+using DataRabbit.Stubs;
 using ESBasic.Helpers;
 using Xunit;
 
@@ -39,7 +40,12 @@ namespace DataRabbit.Tests
 
         public SqlServerTests()
         {
-            StandIn.Prepare(nameof(SqlServerTests));
+            // Each test starts from an empty stand-in database in this process's temp folder.
+            string dir = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable(StandInDatabases.FolderVariable, dir);
+            StandIn.Register();
+            File.Delete(StandInDatabases.PathOf(nameof(SqlServerTests)));
             this.accesser = DataAccesserFactory.CreateDataAccesser(Config(), true, this.logger, null);
         }
 
@@ -91,7 +97,7 @@ namespace DataRabbit.Tests
             Directory.CreateDirectory(dir);
             File.Copy(withSchema.GetType().Assembly.Location, Path.Combine(dir, Path.GetFileName(withSchema.GetType().Assembly.Location)));
             DataAccesserFactory.LoadDataRabbits(dir);
-            Assert.Equal(withSchema.GetType().FullName, DataAccesserFactory.CreateDataAccesser(Config(), true).GetType().FullName);
+            Assert.IsType(withSchema.GetType(), DataAccesserFactory.CreateDataAccesser(Config(), true));
         }
 
         [Fact]
@@ -132,7 +138,6 @@ namespace DataRabbit.Tests
             {
                 relation = scope.NewRelationAccesser();
             }
-            relation.DoCommand("drop table if exists R");
             relation.DoCommand("create table R (ID int primary key, Name nvarchar(20))");
             relation.DoCommand("insert into R values (1, 'a')");
             relation.DoCommand("insert into R values (2, 'b')");
@@ -153,7 +158,7 @@ namespace DataRabbit.Tests
         [Fact]
         public void TableAccesser_ReadsWritesAndCommitsRows()
         {
-            Run("drop table if exists Item", "create table Item (ID int identity(1,1) primary key, Name nvarchar(20), Qty int)");
+            Run("create table Item (ID int identity(1,1) primary key, Name nvarchar(20), Qty int)");
             ITableAccesser table = this.accesser.GetTableAccesser("Item", null);
             Assert.Equal("ITEM", table.TableName);
             Assert.Equal(new[] { "ID", "Name", "Qty" }, table.GetEmptyTable().Columns.Cast<DataColumn>().Select(c => c.ColumnName));
@@ -200,8 +205,9 @@ namespace DataRabbit.Tests
         [Fact]
         public void SPAccesser_RunsProceduresWithOutputs()
         {
-            Run("drop table if exists Stock", "create table Stock (ID int primary key, Qty int)", "insert into Stock values (1, 4)", "insert into Stock values (2, 9)");
-            // TODO: procedure definitions in the stand-in's form
+            Run("create table Stock (ID int primary key, Qty int)", "insert into Stock values (1, 4)", "insert into Stock values (2, 9)");
+            Run("CREATE PROCEDURE AddStock @id int, @qty int, @total int OUTPUT AS update Stock set Qty = Qty + @qty where ID = @id; select Qty as total from Stock where ID = @id",
+                "CREATE PROCEDURE StockAbove @min int, @cnt int OUTPUT AS select ID, (select count(*) from Stock where Qty > @min) as cnt from Stock where Qty > @min order by ID");
             ISPAccesser sp = this.accesser.GetSPAccesser(null);
             IDictionary<string, object> outVals;
             sp.ExcuteNoneQuery("AddStock", new List<SPParameter> { new SPParameter("id", 1), new SPParameter("qty", 3), new SPParameter("total", null, ParameterDirection.Output, typeof(int)) }, out outVals);
@@ -216,14 +222,6 @@ namespace DataRabbit.Tests
         public void SchemaAccesser_ReadsAndChangesTables()
         {
             IDataSchemaAccesser sa = this.accesser.GetDataSchemaAccesser(null);
-            foreach (string old in new[] { "Child", "Loose", "Parent" })
-            {
-                if (sa.IsTableExist(old))
-                {
-                    sa.DropTable(old);
-                }
-            }
-            Run("drop view if exists ParentView");
             DataSchema parent = new DataSchema();
             parent.AddColumnSchema(new ColumnSchema("ID", typeof(int)) { IsPrimaryKey = true, AutoIncreased = true, AllowNull = false });
             parent.AddColumnSchema(new ColumnSchema("Name", typeof(string)) { MaxLength = 30, AllowNull = false });
@@ -256,7 +254,9 @@ namespace DataRabbit.Tests
             Assert.True(sa.GetDataSchema("Parent").Contains("Extra"));
 
             Run("create view ParentView as select ID, Name from Parent");
-            // TODO: trigger in the stand-in's form
+            Run("create trigger ParentLog after insert on Parent begin update Parent set Note = 'x' where ID = new.ID; end");
+            Assert.Equal(new[] { "ParentLog" }, sa.GetTriggers("Parent"));
+            Assert.Empty(sa.GetTriggers("Child"));
             Assert.True(sa.IsTableExist("parent"));
             Assert.Contains("ParentView", sa.GetViews());
             Assert.DoesNotContain("ParentView", sa.GetTableNames());
@@ -296,7 +296,7 @@ namespace DataRabbit.Tests
         [Fact]
         public void Pager_PagesWithAndWithoutWhere()
         {
-            Run("drop table if exists Page", "create table Page (ID int primary key, Name nvarchar(10))");
+            Run("create table Page (ID int primary key, Name nvarchar(10))");
             for (int i = 1; i <= 7; i++)
             {
                 Run(string.Format("insert into Page values ({0}, 'n{0}')", i));
