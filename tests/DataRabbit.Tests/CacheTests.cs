@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DataRabbit.DBAccessing;
 using DataRabbit.DBAccessing.Application;
@@ -42,11 +41,7 @@ namespace DataRabbit.Tests.Caches
 
         public CacheTests()
         {
-            string dbFolder = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(dbFolder);
-            Environment.SetEnvironmentVariable(DataRabbit.Stubs.StandInDatabases.FolderVariable, dbFolder);
-            DataRabbit.Stubs.StandIn.Register();
-            File.Delete(DataRabbit.Stubs.StandInDatabases.PathOf(DbName));
+            StandInTestDatabase.Fresh(DbName);
             this.factory = new TransactionScopeFactory(this.config);
             this.factory.Initialize();
             this.appFactory = new DataRabbit.Application.TransactionScopeFactory(this.config);

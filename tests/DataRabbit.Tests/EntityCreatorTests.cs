@@ -12,6 +12,23 @@ using Xunit;
 
 namespace DataRabbit.Tests
 {
+    internal static class StandInTestDatabase
+    {
+        /// <summary>
+        /// Registers the stand-in on the process's own folder, shared by the test classes, and
+        /// empties the named database; returns the folder.
+        /// </summary>
+        internal static string Fresh(string dbName)
+        {
+            string dbFolder = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
+            Directory.CreateDirectory(dbFolder);
+            Environment.SetEnvironmentVariable(DataRabbit.Stubs.StandInDatabases.FolderVariable, dbFolder);
+            DataRabbit.Stubs.StandIn.Register();
+            File.Delete(DataRabbit.Stubs.StandInDatabases.PathOf(dbName));
+            return dbFolder;
+        }
+    }
+
     /// <summary>The entity generator's job (what EntityCreatorForm's button runs) against the stand-in.</summary>
     public class EntityCreatorTests
     {
@@ -22,13 +39,7 @@ namespace DataRabbit.Tests
 
         public EntityCreatorTests()
         {
-            // The stand-in folder is the process's own, shared by the test classes; the database is this class's.
-            string dbFolder = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(dbFolder);
-            Environment.SetEnvironmentVariable(DataRabbit.Stubs.StandInDatabases.FolderVariable, dbFolder);
-            DataRabbit.Stubs.StandIn.Register();
-            File.Delete(DataRabbit.Stubs.StandInDatabases.PathOf(DbName));
-            this.folder = Path.Combine(dbFolder, DbName);
+            this.folder = Path.Combine(StandInTestDatabase.Fresh(DbName), DbName);
             Directory.CreateDirectory(this.folder);
             this.accesser = DataAccesserFactory.CreateDataAccesser(this.config, true, null, null);
             IRelationAccesser ra = this.accesser.GetRelationAccesser(null);
