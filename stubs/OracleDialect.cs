@@ -7,7 +7,6 @@
 // column a value, which the trigger replaces). Names are as SQLite keeps them: Oracle keeps
 // unquoted names in upper case, so write them in upper case.
 using System;
-using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 namespace DataRabbit.Stubs

@@ -28,19 +28,19 @@ namespace DataRabbit.Stubs
 
     public class StandInOracleElementFactory : OracleElementFactory
     {
-        private readonly int commandTimeoutInSecs;
+        // The stand-in's commands and adapters serve both dialects (the connection carries the
+        // dialect), so the SQL Server stand-in's factory hands them out.
+        private readonly StandInSqlElementFactory standIn;
 
         public StandInOracleElementFactory(string connStr, int commandTimeoutInSecs, IDBOperationLogger logger)
             : base(connStr, commandTimeoutInSecs, logger)
         {
-            this.commandTimeoutInSecs = commandTimeoutInSecs;
+            this.standIn = new StandInSqlElementFactory(connStr, commandTimeoutInSecs, logger);
         }
 
         public override IDbCommand NewCommand()
         {
-            StandInCommand command = new StandInCommand();
-            command.CommandTimeout = this.commandTimeoutInSecs;
-            return command;
+            return this.standIn.NewCommand();
         }
 
         public override IDbConnection NewConnection(string conStr)
@@ -50,7 +50,7 @@ namespace DataRabbit.Stubs
 
         public override IDbDataAdapter NewDataAdapter()
         {
-            return new StandInDataAdapter();
+            return this.standIn.NewDataAdapter();
         }
 
         /// <summary>As the project's factory: the name gets the ":" prefix when it lacks it.</summary>
@@ -62,17 +62,9 @@ namespace DataRabbit.Stubs
             return para;
         }
 
-        /// <summary>An adapter whose insert / update / delete commands a StandInCommandBuilder writes
-        /// at its first Update.</summary>
         public override IDbDataAdapter BuildAdapterForCommit(string queryStr, IDbConnection conn, IDbTransaction trans)
         {
-            StandInCommand select = (StandInCommand)this.NewCommand();
-            select.CommandText = queryStr;
-            select.Connection = (StandInConnection)conn;
-            select.Transaction = (StandInTransaction)trans;
-            StandInDataAdapter adapter = new StandInDataAdapter(select);
-            new StandInCommandBuilder(adapter);
-            return adapter;
+            return this.standIn.BuildAdapterForCommit(queryStr, conn, trans);
         }
     }
 }
