@@ -19,7 +19,7 @@ namespace DRTest.UI
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            DataConfiguration config = new DataConfiguration(DataBaseType.SqlServer, "192.168.0.206", "sa", "", "TestDB", null);
+            DataConfiguration config = new DataConfiguration(DataBaseType.SqlServer, System.Configuration.ConfigurationManager.AppSettings["DataBaseServer"], "sa", "", "TestDB", null);
             TransactionScopeFactory tcf = new TransactionScopeFactory();
             tcf.DataConfiguration = config;
             // The factory must be configured and initialized before the business-logic objects
