@@ -30,7 +30,7 @@ namespace DataRabbit.Tests.DRTest
             Environment.SetEnvironmentVariable(DataRabbit.Stubs.StandInDatabases.FolderVariable, dir);
             DataRabbit.Stubs.StandIn.Register();
             File.Delete(DataRabbit.Stubs.StandInDatabases.PathOf(DbName));
-            DataRabbit.Stubs.ScriptLoader.Run(DbName, ScriptPath());
+            Assert.Equal(0, DataRabbit.Stubs.ScriptLoader.RunFile(DbName, ScriptPath()));
 
             DataConfiguration config = new DataConfiguration(DataBaseType.SqlServer, "127.0.0.1", "sa", "", DbName, null);
             TransactionScopeFactory tcf = new TransactionScopeFactory();
