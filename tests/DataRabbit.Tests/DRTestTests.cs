@@ -25,11 +25,7 @@ namespace DataRabbit.Tests.DRTest
         public DRTestTests()
         {
             // Each test starts from a fresh load of the demo's script.
-            string dir = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable(DataRabbit.Stubs.StandInDatabases.FolderVariable, dir);
-            DataRabbit.Stubs.StandIn.Register();
-            File.Delete(DataRabbit.Stubs.StandInDatabases.PathOf(DbName));
+            StandInTestDatabase.Fresh(DbName);
             Assert.Equal(0, DataRabbit.Stubs.ScriptLoader.RunFile(DbName, ScriptPath()));
 
             DataConfiguration config = new DataConfiguration(DataBaseType.SqlServer, "127.0.0.1", "sa", "", DbName, null);
