@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using DataRabbit.DBAccessing.Core;
+using DataRabbit.DBAccessing.ORM;
+using DataRabbit.DBAccessing.Schema;
+using DRTest.Entity;
+using ESBasic;
+using Xunit;
+
+namespace DataRabbit.Tests
+{
+    /// <summary>The joined parts' own rules that need no database.</summary>
+    public class JoinTests
+    {
+        [Fact]
+        public void EnumDescriptions_GiveTheSqlOperatorsAndTheResultTexts()
+        {
+            Assert.Equal(" like ", EnumDescription.GetFieldText(ComparisonOperators.Like));
+            Assert.Equal(">=", EnumDescription.GetFieldText(ComparisonOperators.NotLessThan));
+            Assert.Equal("会员已停用", EnumDescription.GetFieldText(LoginResult.MemberDisabled));
+        }
+
+        [Fact]
+        public void PrimaryKey_ParsesDropsBlanksAndRepeats_AndQuotesTheWhereValues()
+        {
+            PrimaryKey key = PrimaryKey.ParsePrimaryKeyString("ID,,NAME,ID");
+            Assert.Equal(new[] { "ID", "NAME" }, key.KeyColumnList);
+            Assert.True(key.IsUnionPKey);
+
+            DataTable table = new DataTable();
+            table.Columns.Add("ID", typeof(int));
+            table.Columns.Add("NAME", typeof(string));
+            DataRow row = table.Rows.Add(7, "a'b");
+            Assert.Equal("ID,NAME", key.GetPKeyString());
+            Assert.Equal("7,a'b", key.GetPKeyValueString(row));
+            Assert.Equal("Where ID='7' and NAME='a''b'", key.GetWhereString(row));
+        }
+
+        [Fact]
+        public void AgileFilterTree_ReplacesKeysAndLogic_WithUniqueParameters()
+        {
+            IDictionary<string, Filter> mapping = new Dictionary<string, Filter>();
+            mapping.Add("&1", new Filter("Age", 3, ComparisonOperators.Greater));
+            mapping.Add("&2", new Filter("Name", "a%", ComparisonOperators.Like));
+            AgileFilterTree tree = new AgileFilterTree("&1 && &2", mapping);
+
+            IDictionary<Filter, string> paraNames = new Dictionary<Filter, string>();
+            int index = 3;
+            string expression = tree.GetBooleanExpression(new SqlElementFactory("", 30, null), ref paraNames, ref index);
+
+            Assert.Equal("([Age]>@Age3)  and  ([Name] like @Name4)", expression);
+            Assert.Equal(5, index);
+            Assert.Equal("Age3", paraNames[mapping["&1"]]);
+        }
+
+        [Fact]
+        public void DistillSchema_TakesSimplePropertiesOfTheEntity_EnumsAsInt()
+        {
+            DataSchema schema = DataSchemaHelper.DistillSchema(typeof(LevelHolder));
+            Assert.Equal(new[] { "ID", "Level", "Photo" }, new List<ColumnSchema>(schema.ColumnSchemaList).ConvertAll(c => c.ColumnName));
+            Assert.Equal(typeof(int), schema.GetColumnSchema("Level").ColumnType);
+            Assert.Equal(new[] { "Photo" }, schema.BlobColumnList);
+        }
+
+        [Fact]
+        public void Date_CountsWholeDays()
+        {
+            Date date = new Date(new DateTime(2009, 12, 31, 14, 35, 0));
+            Assert.Equal(new DateTime(2009, 12, 31), date.ToDateTime());
+            Assert.Equal(new DateTime(2010, 1, 1), date.AddDays(1).ToDateTime());
+        }
+
+        public class LevelHolder
+        {
+            public string ID { get; set; }
+            public UserLevel Level { get; set; }
+            public byte[] Photo { get; set; }
+            public List<string> Tags { get; set; }
+        }
+    }
+}
