@@ -6,6 +6,10 @@ using DataRabbit.DBAccessing.Core;
 using DataRabbit.Stubs;
 using Xunit;
 
+// DataAccesserFactory keeps its kinds in a static dictionary without a lock, and the test classes
+// register the stand-in there: they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DataRabbit.Tests
 {
     /// <summary>The SQLite stand-in for SQL Server, reached through the project's own accesser.</summary>
