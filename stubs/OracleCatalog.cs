@@ -97,7 +97,7 @@ namespace DataRabbit.Stubs
                 string name = "SYS_C_" + t.Name + "_R" + fk.Id;
                 SqliteObject parent = all.Find(p => p.Type == "table" && p.Name.Equals(fk.Table, StringComparison.OrdinalIgnoreCase));
                 if (constraints && fk.Seq == 0)
-                    rows.Add(new object[] { Owner, name, "R", t.Name, null, Owner, parent == null ? null : PKeyName(parent), "NO ACTION", "ENABLED" });
+                    rows.Add(new object[] { Owner, name, "R", t.Name, null, Owner, parent == null ? null : PKeyName(parent), SqlServerCatalog.Rule(fk.OnDelete), "ENABLED" });
                 else if (!constraints)
                     rows.Add(new object[] { Owner, name, t.Name, fk.From, fk.Seq + 1 });
             }

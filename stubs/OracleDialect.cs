@@ -4,7 +4,7 @@
 // SQL, and gives columns the .NET types OracleClient gives. ":" parameters are SQLite's own.
 // A sequence is the one-row table __standin_seq_<name>; the trigger that feeds a column from it
 // becomes an AFTER INSERT trigger that sets the inserted row's column (so the insert must give the
-// column a value, which the trigger replaces). Names are as SQLite keeps them: Oracle keeps
+// column a value, which the trigger replaces); a comment keeps BEFORE INSERT for user_triggers. Names are as SQLite keeps them: Oracle keeps
 // unquoted names in upper case, so write them in upper case.
 using System;
 using System.Text.RegularExpressions;
@@ -68,7 +68,7 @@ namespace DataRabbit.Stubs
             {
                 string table = Sequence(m.Groups[3].Value);
                 context.Execute("DROP TRIGGER IF EXISTS " + m.Groups[1].Value);
-                return string.Format("CREATE TRIGGER {0} AFTER INSERT ON {1} FOR EACH ROW BEGIN UPDATE {2} SET CURRVAL = CURRVAL + INCREMENT; " +
+                return string.Format("CREATE TRIGGER {0} /* BEFORE INSERT */ AFTER INSERT ON {1} FOR EACH ROW BEGIN UPDATE {2} SET CURRVAL = CURRVAL + INCREMENT; " +
                     "UPDATE {1} SET {3} = (SELECT CURRVAL FROM {2}) WHERE rowid = new.rowid; END", m.Groups[1].Value, m.Groups[2].Value, table, m.Groups[4].Value);
             }
 

@@ -107,7 +107,7 @@ namespace DataRabbit.Stubs
             }
         }
 
-        private static string Rule(string sqliteAction)
+        internal static string Rule(string sqliteAction)
         {
             string a = (sqliteAction ?? "").ToUpperInvariant();
             return a == "CASCADE" || a == "SET NULL" || a == "SET DEFAULT" ? a : "NO ACTION";

@@ -14,15 +14,18 @@ namespace DataRabbit.Stubs
         public const int BusyTimeoutSeconds = 30;
         private string connectionString = "";
         private string database;
+        private bool create;
         private SqliteConnection inner;
 
         public StandInConnection(StandInDialect dialect, string connectionString) { Dialect = dialect; ConnectionString = connectionString; }
 
-        /// <summary>A connection to the named database, without a connection string.</summary>
+        /// <summary>A connection to the named database, without a connection string; its Open creates
+        /// the database when missing, as CREATE DATABASE before a script would.</summary>
         public static StandInConnection ForDatabase(StandInDialect dialect, string databaseName)
         {
             StandInConnection c = new StandInConnection(dialect, "");
             c.database = databaseName;
+            c.create = true;
             return c;
         }
 
@@ -44,13 +47,15 @@ namespace DataRabbit.Stubs
         public override string ServerVersion { get { return "SQLite " + SqliteConnection.SQLiteVersion; } }
         public override ConnectionState State { get { return inner == null ? ConnectionState.Closed : inner.State; } }
 
-        /// <summary>Opens the file (created when missing) in WAL mode, so that readers never wait for
+        /// <summary>Opens the file (a missing one fails as on the server, unless ForDatabase made the
+        /// connection: then it is created) in WAL mode, so that readers never wait for
         /// a writing transaction, with foreign keys enforced and a busy timeout for writers.</summary>
         public override void Open()
         {
             if (State == ConnectionState.Open) throw new InvalidOperationException("The connection is already open.");
             Close();
             string path = StandInDatabases.PathOf(database);
+            if (!create && !File.Exists(path)) throw new InvalidOperationException("Cannot open database \"" + database + "\" requested by the login. The login failed.");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             DbConnectionStringBuilder b = new DbConnectionStringBuilder();
             b["Data Source"] = path;

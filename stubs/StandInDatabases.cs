@@ -11,10 +11,9 @@ namespace DataRabbit.Stubs
     {
         public const string FolderVariable = "DATARABBIT_STANDIN_DIR";
         public const string FolderSetting = "StandInFolder";
-        private static string folder;
 
         /// <summary>
-        /// The folder holding the database files. Unless set here, it is, in this order: the
+        /// The folder holding the database files. It is, in this order: the
         /// environment variable DATARABBIT_STANDIN_DIR; appSettings key "StandInFolder" of the
         /// running exe's config (relative paths are taken from the exe's folder); the folder
         /// "standin-db" beside the exe (AppDomain base directory).
@@ -23,7 +22,6 @@ namespace DataRabbit.Stubs
         {
             get
             {
-                if (folder != null) return folder;
                 string dir = Environment.GetEnvironmentVariable(FolderVariable);
                 if (string.IsNullOrEmpty(dir))
                 {
@@ -33,7 +31,6 @@ namespace DataRabbit.Stubs
                 if (string.IsNullOrEmpty(dir)) dir = "standin-db";
                 return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dir));
             }
-            set { folder = value; }
         }
 
         /// <summary>Database name -> &lt;Folder&gt;/&lt;name&gt;.db (characters not allowed in a file name become '_';

@@ -1,5 +1,5 @@
-// Stands in for the server's SQL language: the extension point for one dialect (SQL Server now,
-// Oracle later) that turns the SQL the project sends into SQLite SQL just before it runs.
+// Stands in for the server's SQL language: the extension point for one dialect (SQL Server or
+// Oracle) that turns the SQL the project sends into SQLite SQL just before it runs.
 using System;
 using System.Collections.Generic;
 using Mono.Data.Sqlite;

@@ -14,6 +14,9 @@ namespace DataRabbit.Stubs
 
         public StandInParameter() { Direction = ParameterDirection.Input; SourceVersion = DataRowVersion.Current; }
         public StandInParameter(string name, object value) : this() { ParameterName = name; Value = value; }
+        /// <summary>As the project's element factories: the name gets the prefix when it lacks it.</summary>
+        public StandInParameter(string prefix, string name, object value, ParameterDirection direction, string sourceColumn)
+            : this(name.StartsWith(prefix) ? name : prefix + name, value ?? DBNull.Value) { Direction = direction; SourceColumn = sourceColumn; }
 
         public override DbType DbType { get { return dbType ?? DbType.Object; } set { dbType = value; } }
         public override void ResetDbType() { dbType = null; }

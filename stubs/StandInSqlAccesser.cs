@@ -53,13 +53,9 @@ namespace DataRabbit.Stubs
             return new StandInDataAdapter();
         }
 
-        /// <summary>As the project's factory: the name gets the prefix when it lacks it.</summary>
         public override IDbDataParameter NewParameter(string paraName, object paraValue, ParameterDirection direction, Type paraType, string sourceColumn)
         {
-            StandInParameter para = new StandInParameter(paraName.StartsWith(this.ParameterPrefix) ? paraName : this.ParameterPrefix + paraName, paraValue ?? DBNull.Value);
-            para.Direction = direction;
-            if (sourceColumn != null) para.SourceColumn = sourceColumn;
-            return para;
+            return new StandInParameter(this.ParameterPrefix, paraName, paraValue, direction, sourceColumn);
         }
 
         /// <summary>An adapter whose insert / update / delete commands a StandInCommandBuilder writes

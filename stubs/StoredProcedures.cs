@@ -15,7 +15,7 @@
 //    returns rows; ExecuteScalar gives its first value; ExecuteNonQuery the rows changed;
 //  - each Output / InputOutput parameter of the command gets the value of the same-named column
 //    (without prefix, case ignored) in the last row of that last result, or DBNull when there is
-//    no such column or no row; a ReturnValue parameter gets 0.
+//    no such column or no row.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -73,7 +73,6 @@ namespace DataRabbit.Stubs
             }
             foreach (DbParameter p in parameters)
             {
-                if (p.Direction == ParameterDirection.ReturnValue) p.Value = 0;
                 if (p.Direction != ParameterDirection.Output && p.Direction != ParameterDirection.InputOutput) continue;
                 string column = p.ParameterName.TrimStart('@', ':');
                 p.Value = last != null && last.Rows.Count > 0 && last.Columns.Contains(column) ? last.Rows[last.Rows.Count - 1][column] : DBNull.Value;

@@ -3,8 +3,9 @@
 //     runs the program in an AppDomain whose base folder is the program's folder and whose config
 //     file is the program's own .config, with the SQLite stand-in registered in it first;
 //   mono StandInLauncher.exe --script <DatabaseName> <file.sql> [path/to/Program.exe]
-//     runs a script into a database like sqlcmd -i (with Program.exe: into the database folder that
-//     program uses, i.e. with its folder and config). Exit code 1 when a batch failed.
+//     runs a script into a database (created when missing) like sqlcmd -i (with Program.exe: into
+//     the database folder that program uses, i.e. with its folder and config). Exit code 1 when a
+//     batch failed.
 using System;
 using System.IO;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using DataRabbit;
 using DataRabbit.DBAccessing;
 using DataRabbit.DBAccessing.Application;
+using DRTest.BEM;
 using DRTest.BL;
 using DRTest.Entity;
 using ESBasic.Security;
@@ -18,6 +19,7 @@ namespace DataRabbit.Tests.DRTest
     {
         private const string DbName = "DRTestTests";
         private static readonly string Pwd = SecurityHelper.MD5String("123456");
+        private readonly TransactionScopeFactory tcf = new TransactionScopeFactory();
         private readonly MemberBL memberBL;
         private readonly RentBookBL rentBookBL;
         private readonly BookBL bookBL;
@@ -29,12 +31,11 @@ namespace DataRabbit.Tests.DRTest
             Assert.Equal(0, DataRabbit.Stubs.ScriptLoader.RunFile(DbName, ScriptPath()));
 
             DataConfiguration config = new DataConfiguration(DataBaseType.SqlServer, "127.0.0.1", "sa", "", DbName, null);
-            TransactionScopeFactory tcf = new TransactionScopeFactory();
-            tcf.DataConfiguration = config;
-            tcf.Initialize();
-            this.memberBL = new MemberBL(tcf);
-            this.rentBookBL = new RentBookBL(tcf);
-            this.bookBL = new BookBL(tcf);
+            this.tcf.DataConfiguration = config;
+            this.tcf.Initialize();
+            this.memberBL = new MemberBL(this.tcf);
+            this.rentBookBL = new RentBookBL(this.tcf);
+            this.bookBL = new BookBL(this.tcf);
         }
 
         private static string ScriptPath()
@@ -108,8 +109,14 @@ namespace DataRabbit.Tests.DRTest
         [Fact]
         public void DeleteReturnedRecord_RemovesOldReturnedRecordsOnly()
         {
+            // A book returned today (record 4) is younger than 30 days.
+            using (TransactionScope ts = this.tcf.NewTransactionScope())
+            {
+                new RentRecordBEM(ts).Insert(new RentRecord("lisi", "ISBN7-111-00004") { Returned = true });
+                ts.Commit();
+            }
             this.rentBookBL.DeleteReturnedRecord(30);
-            Assert.Empty(this.rentBookBL.GetPage(true, 10, 0));
+            Assert.Equal(new[] { 4 }, this.rentBookBL.GetPage(true, 10, 0).Select(r => r.AutoID));
             Assert.Equal(new[] { 2 }, this.rentBookBL.GetPage(false, 10, 0).Select(r => r.AutoID));
         }
 

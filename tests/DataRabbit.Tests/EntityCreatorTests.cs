@@ -12,23 +12,6 @@ using Xunit;
 
 namespace DataRabbit.Tests
 {
-    internal static class StandInTestDatabase
-    {
-        /// <summary>
-        /// Registers the stand-in on the process's own folder, shared by the test classes, and
-        /// empties the named database; returns the folder.
-        /// </summary>
-        internal static string Fresh(string dbName)
-        {
-            string dbFolder = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(dbFolder);
-            Environment.SetEnvironmentVariable(DataRabbit.Stubs.StandInDatabases.FolderVariable, dbFolder);
-            DataRabbit.Stubs.StandIn.Register();
-            File.Delete(DataRabbit.Stubs.StandInDatabases.PathOf(dbName));
-            return dbFolder;
-        }
-    }
-
     /// <summary>The entity generator's job (what EntityCreatorForm's button runs) against the stand-in.</summary>
     public class EntityCreatorTests
     {
@@ -97,8 +80,7 @@ namespace DataRabbit.Tests
             // from the program's folder.
             DataBaseSchema schema = this.accesser.GetDataSchemaAccesser(null).GetCompleteDataBaseSchema();
             string fileName = DbName + "_Schema.dat";
-            string path = AppDomain.CurrentDomain.BaseDirectory + "\\" + fileName;
-            ESBasic.Helpers.FileHelper.WriteBuffToFile(ESBasic.Helpers.SerializeHelper.SerializeObject(schema), path);
+            string path = StandInTestDatabase.WriteSchemaFile(fileName, schema);
             try
             {
                 this.accesser.GetRelationAccesser(null).DoCommand("alter table Gadget add Note nvarchar(20) null");

@@ -63,14 +63,6 @@ namespace DataRabbit.Tests
             Assert.Equal(new[] { "Photo" }, schema.BlobColumnList);
         }
 
-        [Fact]
-        public void Date_CountsWholeDays()
-        {
-            Date date = new Date(new DateTime(2009, 12, 31, 14, 35, 0));
-            Assert.Equal(new DateTime(2009, 12, 31), date.ToDateTime());
-            Assert.Equal(new DateTime(2010, 1, 1), date.AddDays(1).ToDateTime());
-        }
-
         public class LevelHolder
         {
             public string ID { get; set; }

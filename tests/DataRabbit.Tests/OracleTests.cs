@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using DataRabbit.DBAccessing;
 using DataRabbit.DBAccessing.Application;
@@ -30,11 +29,7 @@ namespace DataRabbit.Tests.Oracle
 
         public OracleTests()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable(DataRabbit.Stubs.StandInDatabases.FolderVariable, dir);
-            DataRabbit.Stubs.StandIn.Register();
-            File.Delete(DataRabbit.Stubs.StandInDatabases.PathOf(DbName));
+            StandInTestDatabase.Fresh(DbName);
             DataConfiguration config = new DataConfiguration(DataBaseType.Oracle, null, "scott", "tiger", null, DbName);
             this.accesser = DataAccesserFactory.CreateDataAccesser(config, true);
             this.schemaAccesser = this.accesser.GetDataSchemaAccesser(null);
@@ -77,6 +72,32 @@ namespace DataRabbit.Tests.Oracle
                 }
                 scope.Commit();
             }
+        }
+
+        [Fact]
+        public void ElementFactory_speaks_Oracle_and_CommitData_writes_added_changed_and_deleted_rows()
+        {
+            IDataElementFactory factory = this.accesser.DataElementFactory;
+            Assert.IsAssignableFrom<OracleElementFactory>(factory);
+            Assert.Equal(":NAME", factory.NewParameter("NAME", "x", ParameterDirection.Input).ParameterName);
+            Assert.Equal("\"NAME\"", factory.FormatFiledSafely("name"));
+            Assert.Equal(new[] { "number(10)", "varchar2", "number", "date", "raw" },
+                new[] { typeof(int), typeof(string), typeof(bool), typeof(DateTime), typeof(byte[]) }.Select(factory.ConvertToLocalDbTypeString));
+            this.InsertBooks(3);
+
+            ITableAccesser table = this.accesser.GetTableAccesser("ORABOOK", null);
+            DataTable dt = table.Get("order by ID").Tables[0];
+            dt.Rows[0]["NAME"] = "changed";
+            dt.Rows[1].Delete();
+            DataRow added = dt.NewRow();
+            added["ID"] = 0;
+            added["NAME"] = "added";
+            dt.Rows.Add(added);
+            table.CommitData(dt);
+
+            IDictionary<string, object> values = new Dictionary<string, object> { { "id", 4m } };
+            Assert.Equal("added", this.accesser.GetRelationAccesser(null).ExcuteRegularQuery("select NAME from ORABOOK where ID = :id", ":", values).Tables[0].Rows[0][0]);
+            Assert.Equal(new[] { "1 changed", "3 b3", "4 added" }, table.Get("order by ID").Tables[0].Rows.Cast<DataRow>().Select(r => r["ID"] + " " + r["NAME"]));
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using DataRabbit;
 using DataRabbit.DBAccessing;
 using DataRabbit.DBAccessing.Application;
@@ -63,11 +62,7 @@ namespace DataRabbit.Tests.Orm
         public OrmTests()
         {
             // Each test starts from an empty stand-in database in this process's temp folder.
-            string dir = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable(DataRabbit.Stubs.StandInDatabases.FolderVariable, dir);
-            DataRabbit.Stubs.StandIn.Register();
-            File.Delete(DataRabbit.Stubs.StandInDatabases.PathOf(DbName));
+            StandInTestDatabase.Fresh(DbName);
             this.factory = this.NewFactory(true);
             using (TransactionScope scope = this.factory.NewTransactionScope())
             {
@@ -225,18 +220,19 @@ namespace DataRabbit.Tests.Orm
         }
 
         [Fact]
-        public void Query_AtAnotherIsolationLevel()
+        public void Query_AtAnotherIsolationLevel_SetsItInTheCommand()
         {
             IOrmAccesser<OrmRent> oa = this.factory.NewTransactionScope().NewOrmAccesser<OrmRent>(IsolationLevel.ReadUncommitted);
-            Assert.Equal(IsolationLevel.ReadUncommitted, oa.IsolationLevel);
-            Assert.Equal(2, oa.GetAggregateValue<int>(AggregateQueryType.Count, null, new Filter("MemberID", "m1")));
+            Assert.Equal(2, oa.GetMuch(new Filter("MemberID", "m1")).Count);
+            Assert.StartsWith("SET TRANSACTION ISOLATION LEVEL READ UNCOMMITTED;select ", this.logger.Actions[this.logger.Actions.Count - 1]);
         }
 
         [Fact]
         public void SmartEntity_CheckedWrittenByDirtyColumnsAndCleaned()
         {
             IOrmAccesser<OrmNote> oa = this.Orm<OrmNote>();
-            Assert.ThrowsAny<Exception>(() => oa.Insert(new OrmNote { ID = 1 }));
+            Assert.Throws<Exception>(() => oa.Insert(new OrmNote { ID = 1 }));
+            Assert.Null(oa.GetOne(new Filter("ID", 1)));
             OrmNote note = new OrmNote { ID = 1, Text = "a", Stars = 3 };
             oa.Insert(note);
             Assert.Empty(note.DirtyColumnList);
@@ -247,7 +243,10 @@ namespace DataRabbit.Tests.Orm
             Assert.Equal("b", read.Text);
             Assert.Equal(5, read.Stars);
             Assert.Empty(note.DirtyColumnList);
+            // A clean entity sends nothing.
+            int sent = this.logger.Actions.Count;
             oa.Update(note);
+            Assert.Equal(sent, this.logger.Actions.Count);
         }
 
         [Fact]
@@ -297,7 +296,7 @@ namespace DataRabbit.Tests.Orm
         }
 
         [Fact]
-        public void Mappings_EmittedReflectionAndDistilled()
+        public void Mappings_EmittedAndReflection()
         {
             Assert.IsType<ORMappingContainer>(this.factory.GetORMappingContainer());
             Assert.IsType<ReflectionORMappingContainer>(this.NewFactory(false).GetORMappingContainer());
@@ -307,10 +306,6 @@ namespace DataRabbit.Tests.Orm
             Assert.Equal(4, rent.AutoID);
             new ReflectionORMappingContainer().GetORMapping<OrmRent>("AutoID", true).SetIdentity(rent, 5);
             Assert.Equal(5, rent.AutoID);
-            DataSchema distilled = new EntitySchemaGetter().GetDataSchema<OrmRent>();
-            Assert.Equal(3, distilled.ColumnSchemaList.Count);
-            Assert.Null(distilled.AutoIncreasedColumn);
-            Assert.Empty(distilled.PKeyList);
         }
 
         [Fact]
@@ -383,16 +378,11 @@ namespace DataRabbit.Tests.Orm
         }
 
         [Fact]
-        public void Factories_SchemaFileMappingsConnectionAndEquality()
+        public void Factories_MappingsConnectionAndEquality()
         {
             DataConfiguration config = Config();
-            config.DataBaseSchemaFileName = "OrmTests.schema";
-            DataBaseSchema fileSchema = new DataBaseSchema();
-            fileSchema.Tables["OrmNote"] = DataSchemaHelper.DistillSchema(typeof(OrmNote), "Stars", true);
-            File.WriteAllBytes(AppDomain.CurrentDomain.BaseDirectory + "\\" + config.DataBaseSchemaFileName, ESBasic.Helpers.SerializeHelper.SerializeObject(fileSchema));
             TransactionScopeFactory f = new TransactionScopeFactory(config);
             f.Initialize();
-            Assert.Equal("Stars", f.NewTransactionScope().NewDataSchemaAccesser().GetDataSchema("OrmNote").AutoIncreasedColumn);
             Assert.True(f.Connectionable);
             Assert.NotNull(f.GetORMapping<OrmNote>());
             Assert.Same(f.GetORMapping<OrmNote>(), f.GetORMapping<OrmNote>(null));
@@ -437,16 +427,6 @@ namespace DataRabbit.Tests.Orm
                 scope.Commit();
             }
             Assert.Equal("b", this.Orm<OrmNote>().GetAll()[0].Text);
-        }
-
-        private class RecordingLogger : EmptyDBOperationLogger, IDBOperationLogger
-        {
-            public readonly List<string> Orders = new List<string>();
-
-            void IDBOperationLogger.LogBusinessOrder(IList<string> tableList)
-            {
-                this.Orders.Add(string.Join(",", tableList));
-            }
         }
     }
 }

@@ -11,8 +11,6 @@ using DataRabbit.DBAccessing.Core;
 using DataRabbit.DBAccessing.Mapping;
 using DataRabbit.DBAccessing.Relation;
 using DataRabbit.DBAccessing.Schema;
-using DataRabbit.Stubs;
-using ESBasic.Helpers;
 using Xunit;
 
 namespace DataRabbit.Tests
@@ -24,28 +22,13 @@ namespace DataRabbit.Tests
     {
         public class Parent { }
 
-        private class Logger : IDBOperationLogger
-        {
-            public List<string> Actions = new List<string>();
-            public List<string> Failures = new List<string>();
-            public bool LogAllActionEnabled { set { } }
-            public void LogAllAction(string cmdText) { this.Actions.Add(cmdText); }
-            public bool LogBusinessOrderEnabled { set { } }
-            public void LogBusinessOrder(IList<string> tableList) { }
-            public void LogException(Exception ee, string methodName, string cmdText, IDataParameterCollection parameters) { this.Failures.Add(cmdText); }
-        }
-
-        private readonly Logger logger = new Logger();
+        private readonly RecordingLogger logger = new RecordingLogger();
         private readonly IDataAccesser accesser;
 
         public SqlServerTests()
         {
             // Each test starts from an empty stand-in database in this process's temp folder.
-            string dir = Path.Combine(Path.GetTempPath(), "DataRabbitTests" + System.Diagnostics.Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable(StandInDatabases.FolderVariable, dir);
-            StandIn.Register();
-            File.Delete(StandInDatabases.PathOf(nameof(SqlServerTests)));
+            StandInTestDatabase.Fresh(nameof(SqlServerTests));
             this.accesser = DataAccesserFactory.CreateDataAccesser(Config(), true, this.logger, null);
         }
 
@@ -96,8 +79,15 @@ namespace DataRabbit.Tests
             string dir = Path.Combine(Path.GetTempPath(), "rabbits" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             File.Copy(withSchema.GetType().Assembly.Location, Path.Combine(dir, Path.GetFileName(withSchema.GetType().Assembly.Location)));
+            DataAccesserFactory.Remove(DataBaseType.SqlServer);
             DataAccesserFactory.LoadDataRabbits(dir);
+            Directory.Delete(dir, true);
             Assert.IsType(withSchema.GetType(), DataAccesserFactory.CreateDataAccesser(Config(), true));
+
+            // The connection goes to the database that the configuration names.
+            DataConfiguration missing = Config();
+            missing.DataBaseName = "NoSuchDatabase";
+            Assert.False(DataAccesserFactory.CreateDataAccesser(missing, true).Connectionable);
         }
 
         [Fact]
@@ -277,7 +267,7 @@ namespace DataRabbit.Tests
             dbSchema.Tables["Ghost"].AddColumnSchema(new ColumnSchema("X", typeof(int)));
             dbSchema.Views["GhostView"] = new DataSchema();
             string fileName = "SqlServerTests.schema";
-            File.WriteAllBytes(AppDomain.CurrentDomain.BaseDirectory + "\\" + fileName, SerializeHelper.SerializeObject(dbSchema));
+            StandInTestDatabase.WriteSchemaFile(fileName, dbSchema);
 
             DataConfiguration config = Config();
             config.DataBaseSchemaFileName = fileName;
