@@ -13,12 +13,8 @@ namespace DataRabbit.Stubs
     public class StandInOracleAccesser : OracleAccesser
     {
         public StandInOracleAccesser(DataConfiguration config) : base(config) { }
-        public StandInOracleAccesser(DataConfiguration config, bool useEmit) : base(config, useEmit) { }
-        public StandInOracleAccesser(DataConfiguration config, bool useEmit, IDBOperationLogger logger) : base(config, useEmit, logger) { }
         public StandInOracleAccesser(DataConfiguration config, bool useEmit, IDBOperationLogger logger, DataBaseSchema dbSchema) : base(config, useEmit, logger, dbSchema) { }
         public StandInOracleAccesser(string connStr, int commandTimeoutInSecs, bool useEmit, IDBOperationLogger logger) : base(connStr, commandTimeoutInSecs, useEmit, logger) { }
-        public StandInOracleAccesser(string connStr, int commandTimeoutInSecs, bool useEmit, IDBOperationLogger logger, DataBaseSchema dbSchema)
-            : base(connStr, commandTimeoutInSecs, useEmit, logger, dbSchema) { }
 
         protected override IDataElementFactory CreateDataElementFactory(int commandTimeoutInSecs, IDBOperationLogger logger)
         {

@@ -13,12 +13,8 @@ namespace DataRabbit.Stubs
     public class StandInSqlAccesser : SqlAccesser
     {
         public StandInSqlAccesser(DataConfiguration config) : base(config) { }
-        public StandInSqlAccesser(DataConfiguration config, bool useEmit) : base(config, useEmit) { }
-        public StandInSqlAccesser(DataConfiguration config, bool useEmit, IDBOperationLogger logger) : base(config, useEmit, logger) { }
         public StandInSqlAccesser(DataConfiguration config, bool useEmit, IDBOperationLogger logger, DataBaseSchema dbSchema) : base(config, useEmit, logger, dbSchema) { }
         public StandInSqlAccesser(string connStr, int commandTimeoutInSecs, bool useEmit, IDBOperationLogger logger) : base(connStr, commandTimeoutInSecs, useEmit, logger) { }
-        public StandInSqlAccesser(string connStr, int commandTimeoutInSecs, bool useEmit, IDBOperationLogger logger, DataBaseSchema dbSchema)
-            : base(connStr, commandTimeoutInSecs, useEmit, logger, dbSchema) { }
 
         protected override IDataElementFactory CreateDataElementFactory(int commandTimeoutInSecs, IDBOperationLogger logger)
         {

@@ -1,4 +1,3 @@
-// Part of the ESBasic base library used by the DataRabbit parts.
 using System;
 
 namespace ESBasic
@@ -23,30 +22,6 @@ namespace ESBasic
             this.day = time.Day;
         }
 
-        public int Year
-        {
-            get
-            {
-                return this.year;
-            }
-        }
-
-        public int Month
-        {
-            get
-            {
-                return this.month;
-            }
-        }
-
-        public int Day
-        {
-            get
-            {
-                return this.day;
-            }
-        }
-
         /// <summary>
         /// 该日期的零点。
         /// </summary>
@@ -61,14 +36,6 @@ namespace ESBasic
         public Date AddDays(int days)
         {
             return new Date(this.ToDateTime().AddDays(days));
-        }
-
-        /// <summary>
-        /// yyyy-MM-dd
-        /// </summary>
-        public override string ToString()
-        {
-            return string.Format("{0:D4}-{1:D2}-{2:D2}", this.year, this.month, this.day);
         }
     }
 }

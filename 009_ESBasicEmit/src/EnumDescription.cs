@@ -1,4 +1,3 @@
-// Part of the ESBasic base library used by the DataRabbit parts.
 using System;
 using System.Reflection;
 
@@ -31,21 +30,11 @@ namespace ESBasic
         /// <summary>
         /// 返回枚举值对应成员上 EnumDescription 的文本。
         /// A value that names no single member (e.g. a combination of flags) gives its ToString();
-        /// a member without the attribute gives its name. A null value gives null.
+        /// a member without the attribute gives its name.
         /// </summary>
         public static string GetFieldText(object enumValue)
         {
-            if (enumValue == null)
-            {
-                return null;
-            }
-
             Type enumType = enumValue.GetType();
-            if (!enumType.IsEnum)
-            {
-                throw new ArgumentException(string.Format("{0} is not an enum type !", enumType), "enumValue");
-            }
-
             string fieldName = Enum.GetName(enumType, enumValue);
             if (fieldName == null)
             {

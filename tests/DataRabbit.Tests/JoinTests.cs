@@ -55,6 +55,14 @@ namespace DataRabbit.Tests
         }
 
         [Fact]
+        public void InFilter_TakesOneParameterAnItem_AndAnEmptyListMatchesNothing()
+        {
+            SqlElementFactory factory = new SqlElementFactory("", 30, null);
+            Assert.Equal("[ID] in (@ID0_0,@ID0_1)", new Filter("ID", new List<string> { "a", "b" }, ComparisonOperators.In).GetBooleanExpression(factory, "ID0"));
+            Assert.Equal("1=0", new Filter("ID", new List<string>(), ComparisonOperators.In).GetBooleanExpression(factory, "ID0"));
+        }
+
+        [Fact]
         public void DistillSchema_TakesSimplePropertiesOfTheEntity_EnumsAsInt()
         {
             DataSchema schema = DataSchemaHelper.DistillSchema(typeof(LevelHolder));

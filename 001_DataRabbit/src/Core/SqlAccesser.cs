@@ -10,17 +10,7 @@ namespace DataRabbit.DBAccessing.Core
     public class SqlAccesser : BaseDataAccesser
     {
         public SqlAccesser(DataConfiguration config)
-            : this(config, true)
-        {
-        }
-
-        public SqlAccesser(DataConfiguration config, bool useEmit)
-            : this(config, useEmit, null)
-        {
-        }
-
-        public SqlAccesser(DataConfiguration config, bool useEmit, IDBOperationLogger logger)
-            : this(config, useEmit, logger, null)
+            : this(config, true, null, null)
         {
         }
 
@@ -30,12 +20,7 @@ namespace DataRabbit.DBAccessing.Core
         }
 
         public SqlAccesser(string connStr, int commandTimeoutInSecs, bool useEmit, IDBOperationLogger logger)
-            : this(connStr, commandTimeoutInSecs, useEmit, logger, null)
-        {
-        }
-
-        public SqlAccesser(string connStr, int commandTimeoutInSecs, bool useEmit, IDBOperationLogger logger, DataBaseSchema dbSchema)
-            : base(connStr, commandTimeoutInSecs, useEmit, logger, dbSchema)
+            : base(connStr, commandTimeoutInSecs, useEmit, logger, null)
         {
         }
 

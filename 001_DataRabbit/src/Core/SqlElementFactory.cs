@@ -110,7 +110,13 @@ namespace DataRabbit.DBAccessing.Core
 
         public string ConvertToLocalDbTypeString(Type t)
         {
-            return this.ConvertToLocalDbType(t).ToString().ToLower();
+            SqlDbType dbType = (SqlDbType)this.ConvertToLocalDbType(t);
+            if (dbType == SqlDbType.Decimal)
+            {
+                // A plain decimal is decimal(18,0) to SQL Server, which drops the fraction.
+                return "decimal(18,4)";
+            }
+            return dbType == SqlDbType.Variant ? "sql_variant" : dbType.ToString().ToLower();
         }
 
         public string FormatFiledSafely(string filed)

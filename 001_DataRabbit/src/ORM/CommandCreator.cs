@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using DataRabbit.DBAccessing.Core;
 using DataRabbit.DBAccessing.Mapping;
 using DataRabbit.DBAccessing.Schema;
@@ -80,6 +81,7 @@ namespace DataRabbit.DBAccessing.ORM
         {
             IDbCommand command = this.CreateEntityCommand<TEntity>(schema, entity);
             command.CommandText = this.GetInsertText(typeof(TEntity), table, schema, "");
+            CommandCreator.RemoveUnusedParameters(command);
             return command;
         }
 
@@ -132,6 +134,7 @@ namespace DataRabbit.DBAccessing.ORM
             }
 
             command.CommandText = string.Format("update {0} set {1} where {2}", this.factory.FormatFiledSafely(table), string.Join(",", sets), string.Join(" and ", keys));
+            CommandCreator.RemoveUnusedParameters(command);
             return command;
         }
 
@@ -153,6 +156,12 @@ namespace DataRabbit.DBAccessing.ORM
 
         public IList<Filter> GetPkeyFiltersByEntity<TEntity>(TEntity entity, DataSchema schema)
         {
+            if (schema.PKeyList.Count == 0)
+            {
+                // Without a key the entity's row cannot be told apart from the others.
+                throw new Exception("The table of " + typeof(TEntity).Name + " has no primary key.");
+            }
+
             IORMapping<TEntity> mapping = this.container.GetORMapping<TEntity>(schema);
             IList<Filter> filters = new List<Filter>();
             foreach (string pkey in schema.PKeyList)
@@ -244,6 +253,22 @@ namespace DataRabbit.DBAccessing.ORM
 
             this.container.GetORMapping<TEntity>(schema).FillParameterValue(command, entity);
             return command;
+        }
+
+        /// <summary>
+        /// Drops the parameters that the statement leaves out (Oracle refuses a parameter it does
+        /// not use).
+        /// </summary>
+        private static void RemoveUnusedParameters(IDbCommand command)
+        {
+            for (int i = command.Parameters.Count - 1; i >= 0; i--)
+            {
+                string name = ((IDataParameter)command.Parameters[i]).ParameterName;
+                if (!Regex.IsMatch(command.CommandText, Regex.Escape(name) + @"\b"))
+                {
+                    command.Parameters.RemoveAt(i);
+                }
+            }
         }
 
         private string GetInsertText(Type entityType, string table, DataSchema schema, string paraSuffix)

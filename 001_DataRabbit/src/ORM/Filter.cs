@@ -57,6 +57,11 @@ namespace DataRabbit.DBAccessing.ORM
                 {
                     paras.Add(eleFactory.ParameterPrefix + paraName + "_" + paras.Count);
                 }
+                if (paras.Count == 0)
+                {
+                    // "in ()" is not SQL: an empty list matches no row.
+                    return "1=0";
+                }
                 return string.Format("{0}{1}({2})", col, EnumDescription.GetFieldText(ComparisonOperator), string.Join(",", paras));
             }
 

@@ -6,10 +6,6 @@ namespace DataRabbit.DBAccessing.Relation
     /// </summary>
     public class PagerParameters
     {
-        public PagerParameters()
-        {
-        }
-
         public PagerParameters(string table, string pKey, string[] fields, string[] fieldAlias, string whereStr, int pageSize, int cacherSize, bool ascending)
         {
             this.Table = table;

@@ -8,10 +8,6 @@ namespace DataRabbit.DBAccessing.Relation
     /// </summary>
     public class SPParameter
     {
-        public SPParameter()
-        {
-        }
-
         public SPParameter(string name, object value)
             : this(name, value, ParameterDirection.Input, value == null ? typeof(string) : value.GetType())
         {

@@ -25,7 +25,7 @@ namespace DataRabbit.DBAccessing.Schema
         {
             DataSchema result = new DataSchema();
             DataTable columns = this.commandExcuter.GetEmptyTable(table);
-            DataTable infos = this.Query("SELECT COLUMN_NAME, CHARACTER_MAXIMUM_LENGTH, IS_NULLABLE FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = @table", table);
+            DataTable infos = this.Query("SELECT COLUMN_NAME, CHARACTER_MAXIMUM_LENGTH, IS_NULLABLE, DATA_TYPE FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = @table", table);
             IList<string> pkeys = this.QueryNames("SELECT k.COLUMN_NAME FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS t INNER JOIN INFORMATION_SCHEMA.KEY_COLUMN_USAGE k ON k.CONSTRAINT_NAME = t.CONSTRAINT_NAME AND k.TABLE_NAME = t.TABLE_NAME WHERE t.CONSTRAINT_TYPE = 'PRIMARY KEY' AND t.TABLE_NAME = @table", table);
             IList<string> identities = this.QueryNames("SELECT c.name FROM sys.identity_columns c INNER JOIN sys.tables t ON t.object_id = c.object_id WHERE t.name = @table", table);
             DataTable fkeys = this.Query("SELECT k.COLUMN_NAME, p.TABLE_NAME, p.COLUMN_NAME FROM INFORMATION_SCHEMA.REFERENTIAL_CONSTRAINTS r INNER JOIN INFORMATION_SCHEMA.KEY_COLUMN_USAGE k ON k.CONSTRAINT_NAME = r.CONSTRAINT_NAME INNER JOIN INFORMATION_SCHEMA.KEY_COLUMN_USAGE p ON p.CONSTRAINT_NAME = r.UNIQUE_CONSTRAINT_NAME AND p.ORDINAL_POSITION = k.ORDINAL_POSITION WHERE k.TABLE_NAME = @table", table);
@@ -39,6 +39,7 @@ namespace DataRabbit.DBAccessing.Schema
                     {
                         column.MaxLength = row[1] == DBNull.Value ? 0 : Convert.ToInt32(row[1]);
                         column.AllowNull = row[2].ToString() == "YES";
+                        column.IsTimestamp = row[3].ToString() == "timestamp";
                         break;
                     }
                 }

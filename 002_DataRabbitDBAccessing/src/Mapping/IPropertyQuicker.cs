@@ -1,12 +1,10 @@
 namespace DataRabbit.DBAccessing.Mapping
 {
     /// <summary>
-    /// Reads, writes and creates entities without knowing their type at compile time.
+    /// A mapping that also reads, writes and creates entities by property name (ReflectionORMapping);
+    /// nothing calls it through this interface.
     /// </summary>
     public interface IPropertyQuicker<TEntity>
     {
-        object GetPropertyValue(TEntity entity, string propertyName);
-        void SetPropertyValue(TEntity entity, string propertyName, object propertyValue);
-        TEntity NewEntity();
     }
 }

@@ -1,4 +1,3 @@
-// Part of the ESBasic base library used by the DataRabbit parts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,9 +10,8 @@ namespace ESBasic.Helpers
     {
         /// <summary>
         /// 加载目录下的所有 *.dll，返回其中实现/派生自 baseType 的所有非抽象公共类（不含 baseType 本身与泛型定义）。
-        /// searchChildFolder also loads the dlls of every sub folder. fileNames, when not null, limits
-        /// the loading to the dlls whose file name (with extension, case-insensitive) is in it; null
-        /// loads them all. A file that is not a .NET assembly is skipped.
+        /// searchChildFolder also loads the dlls of every sub folder; fileNames is not used. A file
+        /// that is not a .NET assembly is skipped.
         /// </summary>
         public static IList<Type> LoadDerivedType(Type baseType, string directory, bool searchChildFolder, IList<string> fileNames)
         {
@@ -21,11 +19,6 @@ namespace ESBasic.Helpers
             SearchOption option = searchChildFolder ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
             foreach (string path in Directory.GetFiles(directory, "*.dll", option))
             {
-                if (fileNames != null && !ReflectionHelper.ContainsIgnoreCase(fileNames, Path.GetFileName(path)))
-                {
-                    continue;
-                }
-
                 Assembly asm;
                 try
                 {
@@ -176,17 +169,5 @@ namespace ESBasic.Helpers
             return Convert.ChangeType(val, realType, CultureInfo.InvariantCulture);
         }
         #endregion
-
-        private static bool ContainsIgnoreCase(IList<string> list, string name)
-        {
-            foreach (string item in list)
-            {
-                if (string.Equals(item, name, StringComparison.OrdinalIgnoreCase))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
     }
 }

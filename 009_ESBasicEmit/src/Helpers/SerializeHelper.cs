@@ -1,4 +1,3 @@
-// Part of the ESBasic base library used by the DataRabbit parts.
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 
