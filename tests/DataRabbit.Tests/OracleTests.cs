@@ -39,10 +39,12 @@ namespace DataRabbit.Tests.Oracle
             this.schemaAccesser.CreateTable("ORASHELF", Table(Column("ID", typeof(int), 0, false, true)), false);
             DataSchema book = Table(Column("ID", typeof(int), 0, false, true), Column("NAME", typeof(string), 40, false, false),
                 Column("PRICE", typeof(decimal), 0, true, false), Column("LENT", typeof(bool), 0, true, false),
-                Column("AUTHORID", typeof(int), 0, true, false), Column("SHELFID", typeof(int), 0, true, false));
+                Column("AUTHORID", typeof(int), 0, true, false), Column("SHELFID", typeof(int), 0, true, false), Column("COAUTHORID", typeof(int), 0, true, false));
             book.ColumnSchemaList[0].AutoIncreased = true;
-            book.AddForeignKey(new ForeignKey { Name = "AUTHORID", ParentTable = "ORAAUTHOR", ParentPKey = "ID" });
+            // Declared in another order than their parents were created, two of them to one parent.
             book.AddForeignKey(new ForeignKey { Name = "SHELFID", ParentTable = "ORASHELF", ParentPKey = "ID" });
+            book.AddForeignKey(new ForeignKey { Name = "AUTHORID", ParentTable = "ORAAUTHOR", ParentPKey = "ID" });
+            book.AddForeignKey(new ForeignKey { Name = "COAUTHORID", ParentTable = "ORAAUTHOR", ParentPKey = "ID" });
             this.schemaAccesser.CreateTable("ORABOOK", book, true);
         }
 
@@ -107,8 +109,8 @@ namespace DataRabbit.Tests.Oracle
 
             DataSchema schema = this.schemaAccesser.GetDataSchema("ORABOOK");
 
-            Assert.Equal(new[] { "ID", "NAME", "PRICE", "LENT", "AUTHORID", "SHELFID" }, schema.ColumnSchemaList.Select(c => c.ColumnName));
-            Assert.Equal(new[] { typeof(int), typeof(string), typeof(decimal), typeof(bool), typeof(int), typeof(int) }, schema.ColumnSchemaList.Select(c => c.ColumnType));
+            Assert.Equal(new[] { "ID", "NAME", "PRICE", "LENT", "AUTHORID", "SHELFID", "COAUTHORID" }, schema.ColumnSchemaList.Select(c => c.ColumnName));
+            Assert.Equal(new[] { typeof(int), typeof(string), typeof(decimal), typeof(bool), typeof(int), typeof(int), typeof(int) }, schema.ColumnSchemaList.Select(c => c.ColumnType));
             Assert.Equal(new[] { "ID" }, schema.PKeyList);
             ColumnSchema name = schema.GetColumnSchema("NAME");
             Assert.Equal(40, name.MaxLength);
@@ -117,7 +119,7 @@ namespace DataRabbit.Tests.Oracle
             Assert.Equal("the book's name", name.Comment);
             Assert.Equal("", schema.GetColumnSchema("PRICE").Comment);
             // Each foreign key names its own column and parent.
-            Assert.Equal(new[] { "AUTHORID ORAAUTHOR ID", "SHELFID ORASHELF ID" },
+            Assert.Equal(new[] { "SHELFID ORASHELF ID", "AUTHORID ORAAUTHOR ID", "COAUTHORID ORAAUTHOR ID" },
                 schema.ForeignKeyList.Select(f => f.Name + " " + f.ParentTable + " " + f.ParentPKey));
         }
 

@@ -85,10 +85,12 @@ namespace DataRabbit.DBAccessing.Schema
 
                 for (int i = 0; i < info1.Tables[0].Rows.Count; i++)
                 {
+                    DataRow fkey = fkeys.Tables[0].Select(string.Format("CONSTRAINT_NAME = '{0}'", EscapeSqlLiteral(info1.Tables[0].Rows[i][1].ToString())))[0];
+                    DataRow parent = info2.Tables[0].Select(string.Format("CONSTRAINT_NAME = '{0}'", EscapeSqlLiteral(fkey[6].ToString())))[0];
                     ForeignKey foreignkey = new ForeignKey();
                     foreignkey.Name = info1.Tables[0].Rows[i][3].ToString();
-                    foreignkey.ParentPKey = info2.Tables[0].Rows[i][3].ToString();
-                    foreignkey.ParentTable = info2.Tables[0].Rows[i][2].ToString();
+                    foreignkey.ParentPKey = parent[3].ToString();
+                    foreignkey.ParentTable = parent[2].ToString();
                     result.AddForeignKey(foreignkey);
                 }
             }
