@@ -23,23 +23,53 @@ namespace DataRabbit.DBAccessing
             this.DataSource = dataSource;
         }
 
-        public DataBaseType DataBaseType { get; set; }
+        private DataBaseType dataBaseType;
+        public DataBaseType DataBaseType
+        {
+            get { return this.dataBaseType; }
+            set { this.dataBaseType = value; }
+        }
 
+        private string ip;
         /// <summary>
         /// The database server's address (SQL Server).
         /// </summary>
-        public string IP { get; set; }
+        public string IP
+        {
+            get { return this.ip; }
+            set { this.ip = value; }
+        }
 
-        public string UserID { get; set; }
+        private string userID;
+        public string UserID
+        {
+            get { return this.userID; }
+            set { this.userID = value; }
+        }
 
-        public string Password { get; set; }
+        private string password;
+        public string Password
+        {
+            get { return this.password; }
+            set { this.password = value; }
+        }
 
-        public string DataBaseName { get; set; }
+        private string dataBaseName;
+        public string DataBaseName
+        {
+            get { return this.dataBaseName; }
+            set { this.dataBaseName = value; }
+        }
 
+        private string dataSource;
         /// <summary>
         /// The data source (service name) that Oracle uses.
         /// </summary>
-        public string DataSource { get; set; }
+        public string DataSource
+        {
+            get { return this.dataSource; }
+            set { this.dataSource = value; }
+        }
 
         private int commandTimeoutInSecs = 30;
         public int CommandTimeoutInSecs
@@ -48,9 +78,14 @@ namespace DataRabbit.DBAccessing
             set { this.commandTimeoutInSecs = value; }
         }
 
+        private string dataBaseSchemaFileName;
         /// <summary>
         /// A schema file written by the entity generator, read from the program's folder.
         /// </summary>
-        public string DataBaseSchemaFileName { get; set; }
+        public string DataBaseSchemaFileName
+        {
+            get { return this.dataBaseSchemaFileName; }
+            set { this.dataBaseSchemaFileName = value; }
+        }
     }
 }

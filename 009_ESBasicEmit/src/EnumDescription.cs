@@ -29,8 +29,7 @@ namespace ESBasic
 
         /// <summary>
         /// 返回枚举值对应成员上 EnumDescription 的文本。
-        /// A value that names no single member (e.g. a combination of flags) gives its ToString();
-        /// a member without the attribute gives its name.
+        /// 不对应单个成员的值（例如标志的组合）返回其 ToString()；没有该特性的成员返回其名称。
         /// </summary>
         public static string GetFieldText(object enumValue)
         {

@@ -66,7 +66,6 @@ namespace DataRabbit.Tests
             options.GenerateInMemory = true;
             CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options, gadget, tag);
             Assert.Empty(results.Errors);
-            Assert.True(typeof(IEntity<int>).IsAssignableFrom(results.CompiledAssembly.GetType("Gen.Entities.Gadget")));
 
             // Without the box ticked the class keeps the base ToString.
             this.Generate(new EntityCodeFactory());

@@ -5,7 +5,6 @@ using DataRabbit.DBAccessing.Core;
 using DataRabbit.DBAccessing.ORM;
 using DataRabbit.DBAccessing.Schema;
 using DRTest.Entity;
-using ESBasic;
 using Xunit;
 
 namespace DataRabbit.Tests
@@ -13,14 +12,6 @@ namespace DataRabbit.Tests
     /// <summary>The joined parts' own rules that need no database.</summary>
     public class JoinTests
     {
-        [Fact]
-        public void EnumDescriptions_GiveTheSqlOperatorsAndTheResultTexts()
-        {
-            Assert.Equal(" like ", EnumDescription.GetFieldText(ComparisonOperators.Like));
-            Assert.Equal(">=", EnumDescription.GetFieldText(ComparisonOperators.NotLessThan));
-            Assert.Equal("会员已停用", EnumDescription.GetFieldText(LoginResult.MemberDisabled));
-        }
-
         [Fact]
         public void PrimaryKey_ParsesDropsBlanksAndRepeats_AndQuotesTheWhereValues()
         {

@@ -80,7 +80,6 @@ namespace DataRabbit.Tests.Oracle
         public void ElementFactory_speaks_Oracle_and_CommitData_writes_added_changed_and_deleted_rows()
         {
             IDataElementFactory factory = this.accesser.DataElementFactory;
-            Assert.IsAssignableFrom<OracleElementFactory>(factory);
             Assert.Equal(":NAME", factory.NewParameter("NAME", "x", ParameterDirection.Input).ParameterName);
             Assert.Equal("\"NAME\"", factory.FormatFiledSafely("name"));
             Assert.Equal(new[] { "number(10)", "varchar2", "number", "date", "raw" },

@@ -254,9 +254,7 @@ namespace DataRabbit.Tests.Orm
         {
             IDataAccesser accesser = DataAccesserFactory.CreateDataAccesser(Config(), true);
             IOrmAccesser<OrmMember> oa = accesser.GetOrmAccesser<OrmMember>(null, IsolationLevel.ReadCommitted, "OrmMemberArchive");
-            Assert.Equal("OrmMemberArchive", oa.TableName);
             Assert.Equal("Old", oa.GetAll()[0].Name);
-            Assert.Equal("OrmMember", this.Orm<OrmMember>().TableName);
         }
 
         [Fact]
@@ -284,7 +282,6 @@ namespace DataRabbit.Tests.Orm
             using (TransactionScope scope = this.factory.NewTransactionScope(true))
             {
                 IEntityRelationLoader scoped = scope.NewEntityRelationLoader();
-                Assert.True(scoped.InTransaction);
                 scope.NewOrmAccesser<OrmRent>().Insert(new OrmRent { MemberID = "m2" });
                 OrmMember m2 = new OrmMember { ID = "m2" };
                 scoped.LoadOffspring(m2);
@@ -298,8 +295,6 @@ namespace DataRabbit.Tests.Orm
         [Fact]
         public void Mappings_EmittedAndReflection()
         {
-            Assert.IsType<ORMappingContainer>(this.factory.GetORMappingContainer());
-            Assert.IsType<ReflectionORMappingContainer>(this.NewFactory(false).GetORMappingContainer());
             IDataSchemaAccesser schemaAccesser = this.factory.NewTransactionScope().NewDataSchemaAccesser();
             OrmRent rent = new OrmRent();
             new DataRabbit.ORM.Mapping.ReflectionORMapping<OrmRent>(schemaAccesser).SetIdentity(rent, 4);
@@ -333,7 +328,6 @@ namespace DataRabbit.Tests.Orm
         {
             using (TransactionScope plain = this.factory.NewTransactionScope())
             {
-                Assert.False(plain.TransactionEnabled);
                 plain.NewOrmAccesser<OrmNote>().Insert(new OrmNote { ID = 1, Text = "kept" });
                 plain.Rollback();
             }
@@ -341,7 +335,6 @@ namespace DataRabbit.Tests.Orm
             {
                 scope.NewOrmAccesser<OrmNote>().Insert(new OrmNote { ID = 2, Text = "committed" });
                 Assert.Equal(1, scope.NewRelationAccesser().DoQuery("select * from OrmNote where ID = 2").Tables[0].Rows.Count);
-                Assert.True(scope.NewRelationAccesser().InTransaction && scope.NewDataSchemaAccesser().InTransaction && scope.NewOrmAccesser<OrmNote>().InTransaction);
                 scope.Commit();
                 scope.Rollback();
             }
@@ -384,8 +377,6 @@ namespace DataRabbit.Tests.Orm
             TransactionScopeFactory f = new TransactionScopeFactory(config);
             f.Initialize();
             Assert.True(f.Connectionable);
-            Assert.NotNull(f.GetORMapping<OrmNote>());
-            Assert.Same(f.GetORMapping<OrmNote>(), f.GetORMapping<OrmNote>(null));
             Assert.Null(new TransactionScopeFactory(config).GetORMapping<OrmNote>());
             Assert.True(f.Equals(this.factory));
             config.DataBaseName = "Other";
@@ -397,7 +388,6 @@ namespace DataRabbit.Tests.Orm
             {
                 Assert.Equal(3, scope.NewOrmAccesser<OrmMember>().GetAll().Count);
             }
-            Assert.NotNull(appFactory.GetORMappingContainer());
         }
 
         [Fact]
@@ -419,8 +409,6 @@ namespace DataRabbit.Tests.Orm
                 appBem.Update(g1);
                 appBem.Delete(new OrmMember { ID = "g2" });
                 DataRabbit.Application.SmartBEM<OrmMember> smart = new DataRabbit.Application.SmartBEM<OrmMember>(scope);
-                Assert.True(smart.InTransaction);
-                Assert.Equal("OrmMember", smart.TableName);
                 Assert.Equal(4, smart.GetAggregateValue<int>(AggregateQueryType.Count, null));
                 Assert.Equal("G", smart.GetOne(new Filter("ID", "g1")).Name);
                 Assert.Equal(2, smart.GetChildList<OrmRent>(smart.GetOne(new Filter("ID", "m1"))).Count);

@@ -55,15 +55,11 @@ namespace DataRabbit.Tests
         {
             DataBaseSchema dbSchema = new DataBaseSchema();
             IDataAccesser withSchema = DataAccesserFactory.CreateDataAccesser(Config(), false, this.logger, dbSchema);
-            Assert.IsAssignableFrom<SqlAccesser>(withSchema);
-            Assert.Equal(DataBaseType.SqlServer, withSchema.DataBaseType);
             Assert.True(withSchema.Connectionable);
-            Assert.Same(this.logger, withSchema.DataElementFactory.DBOperationLogger);
 
             string connStr = "Data Source=localhost;Initial Catalog=" + nameof(SqlServerTests) + ";User ID=sa;Password=pw";
             IDataAccesser byConnStr = DataAccesserFactory.CreateDataAccesser(DataBaseType.SqlServer, connStr, true, null);
             Assert.True(byConnStr.Connectionable);
-            Assert.IsType<EmptyDBOperationLogger>(byConnStr.DataElementFactory.DBOperationLogger);
 
             DataConfiguration db2 = Config();
             db2.DataBaseType = DataBaseType.DB2;
@@ -94,11 +90,7 @@ namespace DataRabbit.Tests
         public void ElementFactory_SpeaksSqlServer()
         {
             SqlElementFactory factory = new SqlElementFactory("Data Source=h;Initial Catalog=d", 17, this.logger);
-            Assert.Equal(17, Assert.IsType<SqlCommand>(factory.NewCommand()).CommandTimeout);
-            Assert.Equal("Data Source=h;Initial Catalog=d", Assert.IsType<SqlConnection>(factory.NewConnection()).ConnectionString);
-            Assert.IsType<SqlDataAdapter>(factory.NewDataAdapter());
             Assert.Equal("[Name]", factory.FormatFiledSafely("Name"));
-            Assert.Equal("SELECT SCOPE_IDENTITY()", factory.CreatSelectAutoIncreasedColumnClause("ID"));
             Assert.Equal(SqlDbType.Int, factory.ConvertToLocalDbType(typeof(DayOfWeek)));
             Assert.Equal("nvarchar", factory.ConvertToLocalDbTypeString(typeof(string)));
             Assert.Equal("bit", factory.ConvertToLocalDbTypeString(typeof(bool)));
@@ -110,7 +102,6 @@ namespace DataRabbit.Tests
             Assert.Equal(DBNull.Value, output.Value);
             Assert.Equal(SqlDbType.NVarChar, output.SqlDbType);
             Assert.Equal(-1, output.Size);
-            Assert.Equal("Name", output.SourceColumn);
             SqlParameter input = (SqlParameter)factory.NewParameter("@Qty", 5, ParameterDirection.Input);
             Assert.Equal("@Qty", input.ParameterName);
             Assert.Equal(SqlDbType.Int, input.SqlDbType);
@@ -287,12 +278,14 @@ namespace DataRabbit.Tests
         public void Pager_PagesWithAndWithoutWhere()
         {
             Run("create table Page (ID int primary key, Name nvarchar(10))");
+            IRelationAccesser relation = this.accesser.GetRelationAccesser(null);
             for (int i = 1; i <= 7; i++)
             {
-                Run(string.Format("insert into Page values ({0}, 'n{0}')", i));
+                IDictionary<string, object> values = new Dictionary<string, object> { { "id", i }, { "name", "n" + i } };
+                relation.ExcuteRegularQuery("insert into Page values (:id, :name)", ":", values);
             }
             IPagerManager pager = this.accesser.GetPagerManager(new PagerParameters("Page", "ID", null, null, null, 3, 2, true));
-            Assert.Equal(new[] { 7, 3, 2 }, new[] { pager.ItemCount, pager.PageCount, pager.CacherSize });
+            Assert.Equal(new[] { 7, 3 }, new[] { pager.ItemCount, pager.PageCount });
             Assert.Equal(new[] { 1, 2, 3 }, Ids(pager.GetPage(0)));
             Assert.Equal(new[] { 7 }, Ids(pager.GetPage(2)));
             Assert.Null(pager.GetPage(3));

@@ -50,8 +50,9 @@ namespace DataRabbit.DBAccessing.Core
         }
 
         /// <summary>
-        /// Oracle has no identity: the value comes from the sequence that feeds the column, and
-        /// autoIncreasedColumn names that sequence (CreateTable names it SEQ_TABLE_COLUMN).
+        /// Oracle has no identity: the clause reads currval of a sequence named autoIncreasedColumn.
+        /// OrmAccesser passes the auto-increased column's name, not the name of the sequence that
+        /// feeds it (CreateTable names that one SEQ_TABLE_COLUMN).
         /// </summary>
         public string CreatSelectAutoIncreasedColumnClause(string autoIncreasedColumn)
         {

@@ -18,8 +18,18 @@ namespace DataRabbit.DBAccessing.ORM
             this.ColumnValue = colVal;
         }
 
-        public string ColumnName { get; set; }
+        private string columnName;
+        public string ColumnName
+        {
+            get { return this.columnName; }
+            set { this.columnName = value; }
+        }
 
-        public object ColumnValue { get; set; }
+        private object columnValue;
+        public object ColumnValue
+        {
+            get { return this.columnValue; }
+            set { this.columnValue = value; }
+        }
     }
 }

@@ -18,19 +18,54 @@ namespace DataRabbit.DBAccessing.Relation
             this.Ascending = ascending;
         }
 
-        public string Table { get; set; }
+        private string table;
+        public string Table
+        {
+            get { return this.table; }
+            set { this.table = value; }
+        }
 
-        public string PKey { get; set; }
+        private string pKey;
+        public string PKey
+        {
+            get { return this.pKey; }
+            set { this.pKey = value; }
+        }
 
-        public string[] Fields { get; set; }
+        private string[] fields;
+        public string[] Fields
+        {
+            get { return this.fields; }
+            set { this.fields = value; }
+        }
 
-        public string[] FieldAlias { get; set; }
+        private string[] fieldAlias;
+        public string[] FieldAlias
+        {
+            get { return this.fieldAlias; }
+            set { this.fieldAlias = value; }
+        }
 
-        public string WhereStr { get; set; }
+        private string whereStr;
+        public string WhereStr
+        {
+            get { return this.whereStr; }
+            set { this.whereStr = value; }
+        }
 
-        public int PageSize { get; set; }
+        private int pageSize;
+        public int PageSize
+        {
+            get { return this.pageSize; }
+            set { this.pageSize = value; }
+        }
 
-        public int CacherSize { get; set; }
+        private int cacherSize;
+        public int CacherSize
+        {
+            get { return this.cacherSize; }
+            set { this.cacherSize = value; }
+        }
 
         private bool ascending = true;
         public bool Ascending

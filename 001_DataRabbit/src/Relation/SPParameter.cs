@@ -21,9 +21,19 @@ namespace DataRabbit.DBAccessing.Relation
             this.ParaType = paraType;
         }
 
-        public string Name { get; set; }
+        private string name;
+        public string Name
+        {
+            get { return this.name; }
+            set { this.name = value; }
+        }
 
-        public object Value { get; set; }
+        private object value;
+        public object Value
+        {
+            get { return this.value; }
+            set { this.value = value; }
+        }
 
         private ParameterDirection direction = ParameterDirection.Input;
         public ParameterDirection Direction
@@ -32,6 +42,11 @@ namespace DataRabbit.DBAccessing.Relation
             set { this.direction = value; }
         }
 
-        public Type ParaType { get; set; }
+        private Type paraType;
+        public Type ParaType
+        {
+            get { return this.paraType; }
+            set { this.paraType = value; }
+        }
     }
 }

@@ -18,11 +18,26 @@ namespace DataRabbit.DBAccessing.Schema
             this.ColumnType = columnType;
         }
 
-        public string ColumnName { get; set; }
+        private string columnName;
+        public string ColumnName
+        {
+            get { return this.columnName; }
+            set { this.columnName = value; }
+        }
 
-        public Type ColumnType { get; set; }
+        private Type columnType;
+        public Type ColumnType
+        {
+            get { return this.columnType; }
+            set { this.columnType = value; }
+        }
 
-        public int MaxLength { get; set; }
+        private int maxLength;
+        public int MaxLength
+        {
+            get { return this.maxLength; }
+            set { this.maxLength = value; }
+        }
 
         private bool allowNull = true;
         public bool AllowNull
@@ -31,12 +46,32 @@ namespace DataRabbit.DBAccessing.Schema
             set { this.allowNull = value; }
         }
 
-        public bool IsPrimaryKey { get; set; }
+        private bool isPrimaryKey;
+        public bool IsPrimaryKey
+        {
+            get { return this.isPrimaryKey; }
+            set { this.isPrimaryKey = value; }
+        }
 
-        public bool AutoIncreased { get; set; }
+        private bool autoIncreased;
+        public bool AutoIncreased
+        {
+            get { return this.autoIncreased; }
+            set { this.autoIncreased = value; }
+        }
 
-        public bool IsTimestamp { get; set; }
+        private bool isTimestamp;
+        public bool IsTimestamp
+        {
+            get { return this.isTimestamp; }
+            set { this.isTimestamp = value; }
+        }
 
-        public string Comment { get; set; }
+        private string comment;
+        public string Comment
+        {
+            get { return this.comment; }
+            set { this.comment = value; }
+        }
     }
 }

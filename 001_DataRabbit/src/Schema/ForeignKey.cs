@@ -8,10 +8,25 @@ namespace DataRabbit.DBAccessing.Schema
     [Serializable]
     public class ForeignKey
     {
-        public string Name { get; set; }
+        private string name;
+        public string Name
+        {
+            get { return this.name; }
+            set { this.name = value; }
+        }
 
-        public string ParentTable { get; set; }
+        private string parentTable;
+        public string ParentTable
+        {
+            get { return this.parentTable; }
+            set { this.parentTable = value; }
+        }
 
-        public string ParentPKey { get; set; }
+        private string parentPKey;
+        public string ParentPKey
+        {
+            get { return this.parentPKey; }
+            set { this.parentPKey = value; }
+        }
     }
 }

@@ -9,9 +9,8 @@ namespace ESBasic.Helpers
     {
         /// <summary>
         /// 由数据行创建 T 的对象：每个可写的公共属性，若行中有同名列（不区分大小写），则以该列的值赋值。
-        /// DBNull leaves the property at the value the constructor gave it. Values are converted to
-        /// the property type (e.g. decimal to int, numbers to enums or bool). T needs a public
-        /// parameterless constructor.
+        /// 值为 DBNull 时属性保留构造函数给出的值。值先转换为属性的类型（例如 decimal 转为 int，数字转为枚举或 bool）。
+        /// T 须有公共的无参构造函数。
         /// </summary>
         public static T ConvertRowToObject<T>(DataRow row)
         {
@@ -41,8 +40,7 @@ namespace ESBasic.Helpers
 
         /// <summary>
         /// 以数据行中指定列的值刷新实体的同名属性（例如读取实体后再载入 Blob 列）。
-        /// Columns missing from the row or without a writable property are skipped; DBNull sets
-        /// null (or the default of a value type). A null column list refreshes nothing.
+        /// 行中没有的列与实体没有可写同名属性的列被跳过；DBNull 设为 null（值类型则为其默认值）。列表为 null 时不刷新任何属性。
         /// </summary>
         public static void RefreshEntityFields(object entity, DataRow row, IList<string> columns)
         {
@@ -68,8 +66,7 @@ namespace ESBasic.Helpers
 
         /// <summary>
         /// 以实体的属性值填充命令的参数：参数名去掉前缀字符（@ 或 :）后即属性名。
-        /// A parameter with no such readable property keeps its value; a null property value becomes
-        /// DBNull.Value.
+        /// 没有可读同名属性的参数保留原值；属性值为 null 时参数值为 DBNull.Value。
         /// </summary>
         public static void FillCommandParameterValue(IDbCommand command, object entity)
         {

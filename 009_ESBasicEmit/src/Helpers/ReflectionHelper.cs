@@ -10,8 +10,7 @@ namespace ESBasic.Helpers
     {
         /// <summary>
         /// 加载目录下的所有 *.dll，返回其中实现/派生自 baseType 的所有非抽象公共类（不含 baseType 本身与泛型定义）。
-        /// searchChildFolder also loads the dlls of every sub folder; fileNames is not used. A file
-        /// that is not a .NET assembly is skipped.
+        /// searchChildFolder 为 true 时也加载各子目录中的 dll；fileNames 未使用。不是 .NET 程序集的文件被跳过。
         /// </summary>
         public static IList<Type> LoadDerivedType(Type baseType, string directory, bool searchChildFolder, IList<string> fileNames)
         {
@@ -61,9 +60,8 @@ namespace ESBasic.Helpers
 
         /// <summary>
         /// 设置对象的属性值，值先转换为属性的类型（例如 long 转为 int，数字转为枚举或 bool）。
-        /// null or DBNull sets null, or the default of a non-nullable value type. When the object has
-        /// no writable public property of that name (exact name first, then ignoring case), nothing
-        /// is set.
+        /// null 或 DBNull 设为 null，不可为 null 的值类型则设为其默认值。对象没有该名称的可写公共属性
+        /// （先精确匹配，再忽略大小写）时，不设置任何值。
         /// </summary>
         public static void SetProperty(object obj, string propertyName, object val)
         {

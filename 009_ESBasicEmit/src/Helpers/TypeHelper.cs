@@ -19,7 +19,7 @@ namespace ESBasic.Helpers
         }
 
         /// <summary>
-        /// 是否为数值类型（整数、浮点数与 decimal）。bool, char and enums are not numeric.
+        /// 是否为数值类型（整数、浮点数与 decimal）。bool、char 与枚举不是数值类型。
         /// </summary>
         public static bool IsNumbericType(Type t)
         {
@@ -42,8 +42,8 @@ namespace ESBasic.Helpers
         }
 
         /// <summary>
-        /// 该类型对应的数据库列是否无需指定长度。Only string and byte[] columns take a length;
-        /// every other type (numbers, bool, DateTime, ...) is fixed.
+        /// 该类型对应的数据库列是否无需指定长度。只有 string 与 byte[] 列需要长度；
+        /// 其它类型（数值、bool、DateTime 等）长度固定。
         /// </summary>
         public static bool IsFixLength(Type t)
         {
@@ -52,7 +52,7 @@ namespace ESBasic.Helpers
 
         /// <summary>
         /// 生成代码中字段初始值的 C# 文本，例如 "0"、"\"\""、"false"、"DateTime.Now"、"null"。
-        /// The generated file has "using System;", so System types may be named without namespace.
+        /// 生成的文件含有 "using System;"，因此 System 命名空间中的类型可不写命名空间。
         /// </summary>
         public static string GetDefaultValueString(Type t)
         {
