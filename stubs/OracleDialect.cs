@@ -19,7 +19,7 @@ namespace DataRabbit.Stubs
         private static readonly Regex commentOn = new Regex(@"^\s*comment\s+on\s+column\s+(\w+)\.(\w+)\s+is\s+'((?:[^']|'')*)'\s*;?\s*$", Options);
         private static readonly Regex createSequence = new Regex(@"^\s*create\s+sequence\s+(\w+)(.*)$", Options);
         private static readonly Regex sequenceTrigger = new Regex(@"^\s*create\s+or\s+replace\s+trigger\s+(\w+)\s+before\s+insert\s+on\s+(\w+)\s+for\s+each\s+row\s+begin\s+select\s+(\w+)\.nextval\s+into\s+:new\.(\w+)\s+from\s+dual\s*;\s*end\s*;?\s*$", Options);
-        private static readonly Regex rownumPage = new Regex(@"\(\s*select\s+rownum\s+(\w+)\s*,(.+?)\s+from\s+(\S+)\s+where\s+(.*?)rownum\s*<\s*(\d+)\s+order\s+by\s+(.+?)\)(\s*where)", Options);
+        private static readonly Regex rownumPage = new Regex(@"\(\s*select\s+rownum\s+(\w+)\s*,(.+?)\s+from\s+(\(.+\)\s*\w+)\s+where\s+rownum\s*<=\s*(\d+)\s*\)(\s*where)", Options);
         private static readonly Regex sequenceValue = new Regex(@"(?<![:\w.])(\w+)\.(nextval|currval)\b", Options);
         private static readonly Regex dual = new Regex(@"\s+from\s+dual\b", Options);
 
@@ -72,8 +72,8 @@ namespace DataRabbit.Stubs
                     "UPDATE {1} SET {3} = (SELECT CURRVAL FROM {2}) WHERE rowid = new.rowid; END", m.Groups[1].Value, m.Groups[2].Value, table, m.Groups[4].Value);
             }
 
-            // rownum is given to the rows that pass the where clause, before "order by" sorts them.
-            sql = rownumPage.Replace(sql, "(select * from (select row_number() over () $1,$2 from $3 where $4 1=1) where $1<$5 order by $6)$7");
+            // rownum numbers the rows in the order the sorted subquery gives them.
+            sql = rownumPage.Replace(sql, "(select * from (select row_number() over () $1,$2 from $3) where $1<=$4)$5");
             sql = sequenceValue.Replace(sql, delegate(Match v)
             {
                 string table = Sequence(v.Groups[1].Value);

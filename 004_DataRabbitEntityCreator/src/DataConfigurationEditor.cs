@@ -38,17 +38,19 @@ namespace DataRabbit.EntityCreator
             //如果无法获取，则不进行绘画
             if(editService != null)
             {
-                DataConfigurationForm popForm = new DataConfigurationForm();
-                if (value != null)
+                using (DataConfigurationForm popForm = new DataConfigurationForm())
                 {
-                    // Starts the form from the current configuration when one exists. With null
-                    // the form keeps its own default.
-                    popForm.DataConfiguration = (DataConfiguration)value;
-                }
+                    if (value != null)
+                    {
+                        // Starts the form from the current configuration when one exists. With null
+                        // the form keeps its own default.
+                        popForm.DataConfiguration = (DataConfiguration)value;
+                    }
 
-                if (popForm.ShowDialog() == DialogResult.OK)
-                {
-                    return popForm.DataConfiguration;
+                    if (popForm.ShowDialog() == DialogResult.OK)
+                    {
+                        return popForm.DataConfiguration;
+                    }
                 }
             }
 

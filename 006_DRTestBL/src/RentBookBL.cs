@@ -53,10 +53,9 @@ namespace DRTest.BL
                 MemberBEM memberBEM = new MemberBEM(ts);
                 RentRecordBEM rentBEM = new RentRecordBEM(ts);
 
-                // Calls Enabled on the result without a null check, so an unknown memberID throws
-                // here and the scope is disposed without Commit.
+                // An unknown memberID is refused as MemberDisabled, as a disabled member is.
                 Member member = memberBEM.Get(memberID);//将帐号状态作为租书的条件
-                if (false == member.Enabled)
+                if (null == member || false == member.Enabled)
                 {
                     result = RentBookResult.MemberDisabled;
                 }

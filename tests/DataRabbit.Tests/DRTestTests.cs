@@ -78,6 +78,7 @@ namespace DataRabbit.Tests.DRTest
             }
             Assert.Equal(RentBookResult.RentCountLimited, this.rentBookBL.RentBook("zhangsan", "ISBN7-111-00002"));
             Assert.Equal(RentBookResult.MemberDisabled, this.rentBookBL.RentBook("wangwu", "ISBN7-111-00002"));
+            Assert.Equal(RentBookResult.MemberDisabled, this.rentBookBL.RentBook("nobody", "ISBN7-111-00002"));
             Assert.Equal(4, this.rentBookBL.GetRentRecordList("zhangsan", false).Count);
         }
 

@@ -28,6 +28,9 @@ namespace DataRabbit.Tests
             IRelationAccesser ra = this.accesser.GetRelationAccesser(null);
             ra.DoCommand("create table Gadget(ID int identity(1,1) not null primary key, Name nvarchar(20) not null, Price decimal(10,2) not null, Made datetime not null)");
             ra.DoCommand("create table GadgetTag(GadgetID int not null, Tag nvarchar(20) not null, primary key (GadgetID, Tag))");
+            // Lower-case columns become upper-cased properties; a table without a key still gets its name column in ToString.
+            ra.DoCommand("create table gizmo(id int not null primary key, gizmoName nvarchar(20) null)");
+            ra.DoCommand("create table memo(memoName nvarchar(20) null)");
         }
 
         // Writes the files as EntityCreatorForm.button1_Click does, output folder given without a
@@ -64,7 +67,7 @@ namespace DataRabbit.Tests
 
             CompilerParameters options = new CompilerParameters(new string[] { "System.dll", typeof(IEntity<>).Assembly.Location });
             options.GenerateInMemory = true;
-            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options, gadget, tag);
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options, gadget, tag, this.Read("gizmo"), this.Read("memo"));
             Assert.Empty(results.Errors);
 
             // Without the box ticked the class keeps the base ToString.

@@ -43,6 +43,16 @@ namespace DataRabbit.Tests
             Assert.Equal("([Age]>@Age3)  and  ([Name] like @Name4)", expression);
             Assert.Equal(5, index);
             Assert.Equal("Age3", paraNames[mapping["&1"]]);
+
+            // "&1" is part of "&10": each key keeps its own condition.
+            mapping.Clear();
+            for (int i = 1; i <= 10; i++)
+            {
+                mapping.Add("&" + i, new Filter("C" + i, i));
+            }
+            index = 0;
+            expression = new AgileFilterTree("&1 || &10", mapping).GetBooleanExpression(new SqlElementFactory("", 30, null), ref paraNames, ref index);
+            Assert.Equal("([C1]=@C11)  or  ([C10]=@C100)", expression);
         }
 
         [Fact]

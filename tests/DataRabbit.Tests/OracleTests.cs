@@ -159,23 +159,37 @@ namespace DataRabbit.Tests.Oracle
         [Fact]
         public void Pager_pages_through_all_rows_or_the_rows_of_its_where_clause()
         {
-            this.InsertBooks(25);
+            this.InsertBooks(20);
 
             IPagerManager all = this.accesser.GetPagerManager(new PagerParameters("ORABOOK", "ID", null, null, null, 10, 0, true));
-            Assert.Equal(25, all.ItemCount);
-            Assert.Equal(3, all.PageCount);
+            Assert.Equal(20, all.ItemCount);
+            Assert.Equal(2, all.PageCount);
             List<decimal> ids = new List<decimal>();
             for (int i = 0; i < all.PageCount; i++)
             {
                 ids.AddRange(all.GetPage(i).Rows.Cast<DataRow>().Select(r => (decimal)r["ID"]));
             }
-            Assert.Equal(Enumerable.Range(1, 25).Select(i => (decimal)i), ids);
+            Assert.Equal(Enumerable.Range(1, 20).Select(i => (decimal)i), ids);
 
-            IPagerManager some = this.accesser.GetPagerManager(new PagerParameters("ORABOOK", "ID", new[] { "ID", "NAME" }, new[] { null, "TITLE" }, "where PRICE > 21", 10, 0, true));
-            Assert.Equal(5, some.ItemCount);
+            // Sorted by NAME, which is not the order the rows were inserted in.
+            IPagerManager some = this.accesser.GetPagerManager(new PagerParameters("ORABOOK", "NAME", new[] { "ID", "NAME" }, new[] { null, "TITLE" }, "where PRICE > 9", 5, 0, true));
+            Assert.Equal(12, some.ItemCount);
             DataTable page = some.GetPage(0);
             Assert.Equal(new[] { "ID", "TITLE" }, page.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
-            Assert.Equal(new[] { "b21", "b22", "b23", "b24", "b25" }, page.Rows.Cast<DataRow>().Select(r => (string)r["TITLE"]));
+            Assert.Equal(new[] { "b10", "b11", "b12", "b13", "b14" }, page.Rows.Cast<DataRow>().Select(r => (string)r["TITLE"]));
+            Assert.Equal(new[] { "b20", "b9" }, some.GetPage(2).Rows.Cast<DataRow>().Select(r => (string)r["TITLE"]));
+        }
+
+        [Fact]
+        public void CreateTable_without_a_key_feeds_a_sequence_column_of_any_name()
+        {
+            DataSchema note = Table(Column("NOTENO", typeof(int), 0, false, false), Column("TEXT", typeof(string), 20, true, false));
+            note.ColumnSchemaList[0].AutoIncreased = true;
+            this.schemaAccesser.CreateTable("ORANOTE", note, false);
+
+            IRelationAccesser relation = this.accesser.GetRelationAccesser(null);
+            relation.DoCommand("insert into ORANOTE(NOTENO, TEXT) values (0, 'a')");
+            Assert.Equal(1m, relation.DoQuery("select NOTENO from ORANOTE").Tables[0].Rows[0][0]);
         }
     }
 }

@@ -46,6 +46,11 @@ namespace DataRabbit.Tests.Orm
         public bool Check(DataAccessType dataAccessType) { return text != null; }
     }
 
+    public class OrmScore
+    {
+        public int? Points { get; set; }
+    }
+
     [Entity]
     public class OrmCreated
     {
@@ -197,6 +202,22 @@ namespace DataRabbit.Tests.Orm
             Assert.Null(m3.Photo);
             oa.LoadBlob(m3);
             Assert.Equal(new byte[] { 1, 2 }, m3.Photo);
+            // m1 has no photo: the null stays null.
+            OrmMember m1 = oa.GetMuchWithoutBlob(Tree("&1", new Filter("ID", "m1")))[0];
+            oa.LoadBlob(m1);
+            Assert.Null(m1.Photo);
+        }
+
+        [Fact]
+        public void EmittedMapping_GivesAnEmptyNullableAsDBNull()
+        {
+            DataSchema schema = new DataSchema();
+            schema.AddColumnSchema(new ColumnSchema("Points", typeof(int)));
+            IORMapping<OrmScore> mapping = (IORMapping<OrmScore>)Activator.CreateInstance(new ORMappingEmitter("@").CreateORMappingType(typeof(OrmScore), schema));
+            System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand();
+            command.Parameters.Add(new System.Data.SqlClient.SqlParameter("@Points", 1));
+            mapping.FillParameterValue(command, new OrmScore());
+            Assert.Equal(DBNull.Value, command.Parameters["@Points"].Value);
         }
 
         [Fact]

@@ -296,6 +296,11 @@ namespace DataRabbit.Tests
             Assert.Equal(new[] { 7, 6, 5 }, Ids(pager.GetPage(0), "No"));
             Assert.Equal(new[] { 4, 3 }, Ids(pager.GetPage(1), "No"));
             Assert.NotSame(pager.GetPage(1), pager.GetPage(1));
+
+            // The key among the fields without an alias array; a later filtered page of fields without the key.
+            Assert.Equal(new[] { 1, 2, 3 }, Ids(this.accesser.GetPagerManager(new PagerParameters("Page", "ID", new[] { "ID", "Name" }, null, null, 3, 0, true)).GetPage(0)));
+            DataTable names = this.accesser.GetPagerManager(new PagerParameters("Page", "ID", new[] { "Name" }, null, "where ID > 2", 3, 0, true)).GetPage(1);
+            Assert.Equal(new[] { "n6", "n7" }, names.Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using DataRabbit.DBAccessing.Core;
 
@@ -55,7 +56,8 @@ namespace DataRabbit.DBAccessing.ORM
             }
 
             string express = this.logicExpression;
-            foreach (string keyTree in this.filterMapping.Keys)
+            // Longer keys go first, so "&1" cannot rewrite part of "&10".
+            foreach (string keyTree in this.filterMapping.Keys.OrderByDescending(k => k.Length))
             {
                 Filter filter = this.filterMapping[keyTree];
                 // The shared counter keeps parameter names unique across filters. For example,

@@ -31,7 +31,7 @@ namespace DataRabbit.DBAccessing.Relation
                 {
                     if(paras.Fields[i]==paras.PKey)
                     {
-                        pkeyAlias = paras.FieldAlias[i];
+                        pkeyAlias = (paras.FieldAlias == null || paras.FieldAlias[i] == null) ? paras.PKey : paras.FieldAlias[i];
                         break;
                     }
                 }
@@ -141,7 +141,7 @@ namespace DataRabbit.DBAccessing.Relation
         /// <param name="page">对象</param>
         void CacheObject(int index, DataTable page)
         {
-            if (fixCacher != null)
+            if (fixCacher != null && fixCacher.Count < this.pagerParameters.CacherSize)
             {
                 fixCacher.Add(index, page);
             }

@@ -23,10 +23,10 @@ namespace DataRabbit.DBAccessing.Relation
 				int findIndex = lowerStr.IndexOf("where");
 
 				String _whereStr = pagerParameters.WhereStr.Substring(findIndex+5);
-				whereStr += string.Format("( {0} ) and ", _whereStr);
+				whereStr += string.Format("where ( {0} )", _whereStr);
 			}
 			
-			string sqlStr = string.Format(@"select {0} from (select rownum no,{1}.* from {1} where {2} rownum<{3} Order by {4}) where no>={5}",selectedFields,tableName,whereStr,(pageIndex+1)*pageSize,pagerParameters.PKey,pageIndex*pageSize);
+			string sqlStr = string.Format(@"select {0} from (select rownum no,{1}.* from (select * from {1} {2} Order by {4}) {1} where rownum<={3}) where no>{5}",selectedFields,tableName,whereStr,(pageIndex+1)*pageSize,pagerParameters.PKey,pageIndex*pageSize);
 
 			return sqlStr ;
 		}

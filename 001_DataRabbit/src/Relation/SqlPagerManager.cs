@@ -36,6 +36,10 @@ namespace DataRabbit.DBAccessing.Relation
                 int pageSize = pagerParameters.PageSize;
                 string table = pagerParameters.Table;
                 string fields = this.GetFieldString(pagerParameters.Fields,pagerParameters.FieldAlias);
+                if (fields.IndexOf("*") < 0 && fields.IndexOf(this.pagerParameters.PKey) < 0)
+                {
+                    fields = this.pagerParameters.PKey + "," + fields;
+                }
                 string whereStr = pagerParameters.WhereStr;
                 if (pageIndex == 0)
                 {

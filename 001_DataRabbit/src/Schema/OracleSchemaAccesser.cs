@@ -203,7 +203,7 @@ namespace DataRabbit.DBAccessing.Schema
                     }
                 }
             }
-            sql = sql + string.Format("CONSTRAINT PK_{0} PRIMARY KEY({1})",table, str);//关于主键的语句
+            sql = str == null ? sql.TrimEnd(',') : sql + string.Format("CONSTRAINT PK_{0} PRIMARY KEY({1})",table, str);//关于主键的语句
             if(createFKey)
             {
                 for (int i = 0; i < schema.ForeignKeyList.Count; i++)
@@ -228,7 +228,7 @@ namespace DataRabbit.DBAccessing.Schema
                     string sql2 = "TRG_" + table.ToUpper() + "_" + column.ColumnName.ToUpper();
                     string command2=string.Format(
                         @"create or replace trigger {0} before insert on {1} for each row " +
-                        @"begin select {2}.nextval into :new.id from dual; end; ",sql2,table,sql1);
+                        @"begin select {2}.nextval into :new.{3} from dual; end; ",sql2,table,sql1,column.ColumnName);
                     this.commandExcuter.DoCommand(command1);
                     this.commandExcuter.DoCommand(command2);
                 }

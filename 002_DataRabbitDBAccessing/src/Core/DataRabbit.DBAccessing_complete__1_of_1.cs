@@ -191,12 +191,15 @@ namespace DataRabbit.DBAccessing.Core
 				return new DataRabbit.DBAccessing.Relation.TableAccesser(this.dataElementFactory, table, trans);
 			}
 			table = table.ToUpper();
-			if (!this.tableAccesserCache.ContainsKey(table))
+			lock (this.locker)
 			{
-				DataRabbit.DBAccessing.Relation.ITableAccesser tableAccesser = new DataRabbit.DBAccessing.Relation.TableAccesser(this.dataElementFactory, table, trans);
-				this.tableAccesserCache.Add(table, tableAccesser);
+				if (!this.tableAccesserCache.ContainsKey(table))
+				{
+					DataRabbit.DBAccessing.Relation.ITableAccesser tableAccesser = new DataRabbit.DBAccessing.Relation.TableAccesser(this.dataElementFactory, table, trans);
+					this.tableAccesserCache.Add(table, tableAccesser);
+				}
+				return this.tableAccesserCache[table];
 			}
-			return this.tableAccesserCache[table];
 		}
 
 		public DataRabbit.DBAccessing.Relation.ITableAccesser GetTableAccesser(System.Type entityType, System.Data.IDbTransaction trans)

@@ -8,14 +8,15 @@ using ESBasic.ObjectManagement.Cache;
 namespace DataRabbit.Application.Cache
 {
     /// <summary>
-    /// Read cache reloaded on demand. It never takes a lock and never sees this process's writes
-    /// until Refresh runs.
+    /// Read cache reloaded on demand. Only the swap in Refresh and the built list share a lock; it
+    /// never sees this process's writes until Refresh runs.
     /// </summary>
     public class EntityCache<TPKey, TEntity> : IEntityCache<TPKey, TEntity>, ICache   
         where TEntity:class, ICachedEntity<TPKey>
     {
         private IDictionary<TPKey, TEntity> dicEntity = new Dictionary<TPKey, TEntity>();
         private IList<TEntity> entityList = null;
+        private object locker = new object();
 
         public EntityCache()
             :base()
@@ -80,9 +81,12 @@ namespace DataRabbit.Application.Cache
 
             // The new dictionary is built apart and swapped in with one assignment, so readers see
             // either the old contents or the new ones.
-            this.dicEntity = dic;
-            // Clearing the list makes GetEntityList rebuild it from the new dictionary.
-            this.entityList = null;
+            lock (this.locker)
+            {
+                this.dicEntity = dic;
+                // Clearing the list makes GetEntityList rebuild it from the new dictionary.
+                this.entityList = null;
+            }
             try
             {
                 // Errors thrown by subscribers are swallowed, so a failing handler cannot make
@@ -102,12 +106,13 @@ namespace DataRabbit.Application.Cache
                 Refresh();
             }
 
-            if (!this.dicEntity.ContainsKey(entityID))
+            IDictionary<TPKey, TEntity> dic = this.dicEntity;
+            if (!dic.ContainsKey(entityID))
             {
                 return null;
             }
 
-            return dicEntity[entityID];
+            return dic[entityID];
         }        
 
         /// <summary>
@@ -115,17 +120,20 @@ namespace DataRabbit.Application.Cache
         /// </summary>
         public IList<TEntity> GetEntityList()
         {
-            if (this.entityList == null)
+            lock (this.locker)
             {
-                IList<TEntity> tempList = new List<TEntity>();
-                foreach (TEntity entity in this.dicEntity.Values)
+                if (this.entityList == null)
                 {
-                    tempList.Add(entity);
+                    IList<TEntity> tempList = new List<TEntity>();
+                    foreach (TEntity entity in this.dicEntity.Values)
+                    {
+                        tempList.Add(entity);
+                    }
+                    entityList = tempList;
                 }
-                entityList = tempList;
-            }
 
-            return entityList;
+                return entityList;
+            }
         }       
         #endregion        
 

@@ -90,8 +90,10 @@ namespace DataRabbit.Application.Cache
 
         public IList<TEntity> GetEntityListCopy()
         {
-            // Runs without taking the lock, so it can read the list while a writer changes it.
-            return ESBasic.Collections.CollectionConverter.CopyAllToList(entityList);
+            lock (locker)
+            {
+                return ESBasic.Collections.CollectionConverter.CopyAllToList(entityList);
+            }
         }
 
         public void Insert(TEntity entity)

@@ -7,8 +7,8 @@ using ESBasic.ObjectManagement.Cache;
 namespace DataRabbit.DBAccessing.Application.Cache
 {
     /// <summary>
-    /// Read cache without a lock. Refresh builds a new dictionary and then swaps the reference, so
-    /// a reader sees either the old set or the new one.
+    /// Read cache. Refresh builds a new dictionary and then swaps the reference, so a reader sees
+    /// either the old set or the new one; the swap and the built list share one lock.
     /// </summary>
     public class EntityCache<TPKey, TEntity>: IEntityCache<TPKey,TEntity> where TEntity : class, ICachedEntity<TPKey>
     { 
@@ -20,6 +20,7 @@ namespace DataRabbit.DBAccessing.Application.Cache
 
         private IDictionary<TPKey, TEntity> dicEntity = new Dictionary<TPKey, TEntity>();
         private IList<TEntity> entityList = null;
+        private object locker = new object();
 
         
        
@@ -75,10 +76,13 @@ namespace DataRabbit.DBAccessing.Application.Cache
             }
 
 
-            this.dicEntity = newDic;
-            // Clearing the list makes GetEntityList rebuild it from the new dictionary on its next
-            // call.
-            this.entityList = null;
+            lock (this.locker)
+            {
+                this.dicEntity = newDic;
+                // Clearing the list makes GetEntityList rebuild it from the new dictionary on its next
+                // call.
+                this.entityList = null;
+            }
 
             // Exceptions from subscribers are swallowed so that a failing handler cannot fail the
             // refresh.
@@ -100,12 +104,13 @@ namespace DataRabbit.DBAccessing.Application.Cache
             {
                 this.Refresh();
             }
-            if (!this.dicEntity.ContainsKey(entityID))
+            IDictionary<TPKey, TEntity> dic = this.dicEntity;
+            if (!dic.ContainsKey(entityID))
             {
                 return null;
             }
 
-            return this.dicEntity[entityID];
+            return dic[entityID];
         }
 
         /// <summary>
@@ -113,17 +118,20 @@ namespace DataRabbit.DBAccessing.Application.Cache
         /// </summary>
         public IList<TEntity> GetEntityList()
         {
-            if (this.entityList == null)
+            lock (this.locker)
             {
-                IList<TEntity> list = new List<TEntity>();
-                foreach (TEntity entity in this.dicEntity.Values)
+                if (this.entityList == null)
                 {
-                    list.Add(entity);
+                    IList<TEntity> list = new List<TEntity>();
+                    foreach (TEntity entity in this.dicEntity.Values)
+                    {
+                        list.Add(entity);
+                    }
+                    this.entityList = list;
                 }
-                this.entityList = list;
-            }
 
-            return this.entityList;
+                return this.entityList;
+            }
         }
 
         //子类覆盖生成过滤器树

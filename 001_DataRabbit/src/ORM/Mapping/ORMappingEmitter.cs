@@ -71,7 +71,7 @@ namespace DataRabbit.DBAccessing.Mapping
 		{
 			Type baseType = typeof (IORMapping<>);
 			Type ormapType = baseType.MakeGenericType(entityType);
-			TypeBuilder tb = this.moduleBuilder.DefineType("DataRabbitDynaAssembly." +TypeHelper.GetClassSimpleName(entityType) +"ORMapping", TypeAttributes.Public);
+			TypeBuilder tb = this.moduleBuilder.DefineType("DataRabbitDynaAssembly." +entityType.FullName +"ORMapping", TypeAttributes.Public);
 			
 			tb.AddInterfaceImplementation(ormapType);
 			ConstructorBuilder ctorBuilder = tb.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, null);
@@ -187,7 +187,7 @@ namespace DataRabbit.DBAccessing.Mapping
 				if(property.PropertyType != typeof(string))
 				{
 					MethodInfo parseMethod = property.PropertyType.GetMethod("Parse", new Type[1]{typeof(string)});
-					ilGenerator.EmitCall(OpCodes.Callvirt, parseMethod, new Type[1]{typeof(string)});					
+					ilGenerator.EmitCall(OpCodes.Call, parseMethod, new Type[1]{typeof(string)});					
 				}
 			}
 				
@@ -241,7 +241,7 @@ namespace DataRabbit.DBAccessing.Mapping
 					methodGen.Emit(OpCodes.Ldstr, propertyName);
 					methodGen.EmitCall(OpCodes.Callvirt, getItemMethord, new Type[1]{typeof(string)});						
 					
-					methodGen.Emit(OpCodes.Castclass, property.PropertyType);
+					methodGen.Emit(OpCodes.Isinst, property.PropertyType);
 
 					MethodInfo setPropMethod = entityType.GetMethod("set_"+propertyName, new Type[1]{property.PropertyType});
 					methodGen.EmitCall(OpCodes.Callvirt, setPropMethod, new Type[1]{property.PropertyType});								
@@ -288,6 +288,7 @@ namespace DataRabbit.DBAccessing.Mapping
 				if(property.PropertyType.IsValueType)
 				{
 					methodGen.Emit(OpCodes.Box, property.PropertyType);
+					methodGen.EmitCall(OpCodes.Call, safeDbMethod, new Type[1]{typeof(object)});
 				}	
 				else
 				{
