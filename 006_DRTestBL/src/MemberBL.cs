@@ -3,6 +3,7 @@ using DRTest.BLInterface;
 using DRTest.BEM;
 using DataRabbit.DBAccessing.Application;
 using DRTest.Entity;
+using ESBasic.Security;
 
 namespace DRTest.BL
 {
@@ -48,7 +49,7 @@ namespace DRTest.BL
                 {
                     result = LoginResult.MemberNotExist;
                 }
-                else if (member.Password != passwordMD5)
+                else if (false == SecurityHelper.CheckSaltedHash(passwordMD5, member.Password))
                 {
                     result = LoginResult.PasswordError;
                 }
@@ -60,8 +61,10 @@ namespace DRTest.BL
                 {
                     result = LoginResult.Succeed;
                     // Only a successful login updates the record; failed attempts leave
-                    // LastLoginTime unchanged.
+                    // LastLoginTime unchanged. The password is stored salted anew, which also
+                    // replaces an unsalted MD5 digest stored earlier.
                     member.LastLoginTime = DateTime.Now;
+                    member.Password = SecurityHelper.SaltedHash(passwordMD5);
                     bem.Update(member);
                 }
                 // Committed on every outcome, including failures that wrote nothing.
@@ -85,7 +88,7 @@ namespace DRTest.BL
                 }
                 else
                 {
-                    Member newMember = new Member(memberID, name, passwordMD5, level);
+                    Member newMember = new Member(memberID, name, SecurityHelper.SaltedHash(passwordMD5), level);
                     bem.Insert(newMember);
                     result = RegisterResult.Succeed;
                 }

@@ -24,7 +24,7 @@ namespace DRTest.Entity
 		/// </summary>
 		public const string _ID="ID";
 		/// <summary>
-		/// 密码(MD5)
+		/// 密码(MD5 值的加盐哈希)
 		/// 数据库字段信息:Password, nvarchar(32), 0
 		/// </summary>
 		public const string _Password="Password";
@@ -71,7 +71,7 @@ namespace DRTest.Entity
         /// </summary>
         /// <param name="memberID">会员ID</param>
         /// <param name="name">名称</param>
-        /// <param name="pwdMD5">密码MD5值</param>
+        /// <param name="pwdMD5">密码 MD5 值的加盐哈希</param>
         /// <param name="level">级别</param>
         public Member(string memberID, string name, string pwdMD5,UserLevel level)
         {
@@ -108,11 +108,11 @@ namespace DRTest.Entity
 
 
         /// <summary>
-        /// 密码(MD5)
+        /// 密码(MD5 值的加盐哈希)
         /// </summary>
         private string m_Password = "";
         /// <summary>
-        /// 密码(MD5)
+        /// 密码(MD5 值的加盐哈希)
         /// </summary>
         public string Password
         {

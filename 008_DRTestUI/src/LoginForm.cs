@@ -32,7 +32,7 @@ namespace DRTest.UI
 
         private void button_login_Click(object sender, EventArgs e)
         {
-            // Member.Password holds the MD5 text of the password, so only the hash is compared.
+            // Only the MD5 text of the password is sent; Member.Password holds a salted hash of it.
             LoginResult result = this.memberBL.Login(this.textBox_id.Text, SecurityHelper.MD5String(this.textBox_pwd.Text));
             if (result != LoginResult.Succeed)
             {

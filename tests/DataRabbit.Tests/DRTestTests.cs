@@ -69,6 +69,24 @@ namespace DataRabbit.Tests.DRTest
         }
 
         [Fact]
+        public void Passwords_AreStoredSalted_AndAnOldDigestIsReplacedAtLogin()
+        {
+            this.memberBL.Register("zhaoliu", "赵六", Pwd, UserLevel.Teacher);
+            this.memberBL.Login("zhangsan", Pwd);
+            string[] stored;
+            using (TransactionScope ts = this.tcf.NewTransactionScope())
+            {
+                MemberBEM bem = new MemberBEM(ts);
+                stored = new[] { bem.Get("zhaoliu").Password, bem.Get("zhangsan").Password };
+            }
+            // Neither is the MD5 digest, and the same password is stored as two values.
+            Assert.DoesNotContain(Pwd, stored);
+            Assert.NotEqual(stored[0], stored[1]);
+            Assert.Equal(LoginResult.Succeed, this.memberBL.Login("zhangsan", Pwd));
+            Assert.Equal(LoginResult.PasswordError, this.memberBL.Login("zhaoliu", stored[0]));
+        }
+
+        [Fact]
         public void RentBook_StopsAtTheDailyLimit_AndRefusesDisabledMembers()
         {
             // zhangsan's rentals from earlier days do not count toward today's limit.
