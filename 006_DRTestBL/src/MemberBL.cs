@@ -61,10 +61,13 @@ namespace DRTest.BL
                 {
                     result = LoginResult.Succeed;
                     // Only a successful login updates the record; failed attempts leave
-                    // LastLoginTime unchanged. The password is stored salted anew, which also
-                    // replaces an unsalted MD5 digest stored earlier.
+                    // LastLoginTime unchanged. An unsalted MD5 digest stored earlier (the only
+                    // stored value equal to the one given) is replaced by a salted hash.
                     member.LastLoginTime = DateTime.Now;
-                    member.Password = SecurityHelper.SaltedHash(passwordMD5);
+                    if (member.Password == passwordMD5)
+                    {
+                        member.Password = SecurityHelper.SaltedHash(passwordMD5);
+                    }
                     bem.Update(member);
                 }
                 // Committed on every outcome, including failures that wrote nothing.
