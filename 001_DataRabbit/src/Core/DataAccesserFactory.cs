@@ -85,9 +85,7 @@ namespace DataRabbit.DBAccessing.Core
             paraArray[2] = dBExceptionFilter;
             paraArray[3] = dbSchema;
 
-            IDataAccesser ado =  (IDataAccesser)Activator.CreateInstance(type,paraArray);
-            
-            return ado;
+            return (IDataAccesser)Activator.CreateInstance(type,paraArray);
         }
 
         public static IDataAccesser CreateDataAccesser(DataBaseType dbType, string connStr, bool useEmit, IDBOperationLogger dBExceptionFilter)
@@ -107,9 +105,7 @@ namespace DataRabbit.DBAccessing.Core
             paraArray[2] = useEmit;
             paraArray[3] = dBExceptionFilter;
 
-            IDataAccesser ado = (IDataAccesser)Activator.CreateInstance(type, paraArray);
-
-            return ado;
+            return (IDataAccesser)Activator.CreateInstance(type, paraArray);
         }
 
         /// <summary>
@@ -139,9 +135,9 @@ namespace DataRabbit.DBAccessing.Core
             IList<Type> allDataRabbits = ReflectionHelper.LoadDerivedType(typeof(IDataAccesser),dir,false,null);
             foreach(Type rabbit in allDataRabbits)
             {
-                object[] parabalance = new object[1];
-                parabalance[0] = new DataConfiguration();
-                IDataAccesser ado = ( IDataAccesser )Activator.CreateInstance(rabbit, parabalance);
+                object[] paraArray = new object[1];
+                paraArray[0] = new DataConfiguration();
+                IDataAccesser ado = ( IDataAccesser )Activator.CreateInstance(rabbit, paraArray);
                 Register(ado.DataBaseType, rabbit);
             }
         }

@@ -56,8 +56,7 @@ namespace DataRabbit.DBAccessing.Mapping
 
         public object GetPropertyValue(TEntity entity, string propertyName)
         {
-            object result = DataHelper.GetColumnValue(entity, propertyName);
-            return result;
+            return DataHelper.GetColumnValue(entity, propertyName);
         }
 
         public void SetPropertyValue(TEntity entity, string propertyName, object propertyValue)

@@ -97,9 +97,7 @@ namespace DataRabbit.DBAccessing.Mapping
 			MethodInfo loadBlobMethod = ormapType.GetMethod("LoadBlob");
 			this.EmitLoadBlobMethod(tb, loadBlobMethod,  entityType, dataSchema);
 
-			Type orMapping = tb.CreateType() ;
-
-			return orMapping ;
+			return tb.CreateType() ;
 		}
 
 		private void EmitGetEntityFromMethod(TypeBuilder typeBuilder,MethodInfo baseMethod, Type entityType,DataSchema dataSchema)
@@ -115,9 +113,8 @@ namespace DataRabbit.DBAccessing.Mapping
 
 
 			IList<PropertyInfo> blobProperties = new List<PropertyInfo>();
-			foreach(PropertyInfo pro in entityType.GetProperties())
+			foreach(PropertyInfo property in entityType.GetProperties())
 			{
-				PropertyInfo property = pro;
 				ColumnSchema column  = dataSchema.GetColumnSchema(property.Name) ;
 				if(column == null)
 				{
@@ -135,9 +132,8 @@ namespace DataRabbit.DBAccessing.Mapping
 			{
 				methodGen.Emit(OpCodes.Ldarg_2);
 				methodGen.Emit(OpCodes.Brfalse,endLabel);
-				foreach(PropertyInfo pro in blobProperties)
+				foreach(PropertyInfo property in blobProperties)
 				{
-					PropertyInfo property = pro;
 					EmitSetProperty(entityType,methodGen,property) ;
 				}
 			}
@@ -208,9 +204,8 @@ namespace DataRabbit.DBAccessing.Mapping
 			methodGen.Emit(OpCodes.Nop);
 
 			IList<PropertyInfo> blobProperties = new List<PropertyInfo>();
-			foreach(PropertyInfo pro in entityType.GetProperties())
+			foreach(PropertyInfo property in entityType.GetProperties())
 			{
-				PropertyInfo property = pro;
 				ColumnSchema column  = dataSchema.GetColumnSchema(property.Name) ;
 				if(column == null)
 				{
@@ -227,9 +222,8 @@ namespace DataRabbit.DBAccessing.Mapping
 			{
 				MethodInfo getItemMethord = typeof(System.Data.DataRow).GetMethod("get_Item", new Type[1]{typeof(string)});
 
-				foreach(PropertyInfo pro in blobProperties)
+				foreach(PropertyInfo property in blobProperties)
 				{
-					PropertyInfo property = pro;					
 					string propertyName = property.Name;
 
 					methodGen.Emit(OpCodes.Nop);
@@ -264,9 +258,8 @@ namespace DataRabbit.DBAccessing.Mapping
 			ILGenerator methodGen = methodBuilder.GetILGenerator();		
 			methodGen.Emit(OpCodes.Nop);
 				
-			foreach(PropertyInfo pro in entityType.GetProperties())
+			foreach(PropertyInfo property in entityType.GetProperties())
 			{
-				PropertyInfo property = pro;
 				//only when the column exists in inMemoryTable, we write the  
 				if(!dataSchema.Contains(property.Name))
 				{
@@ -308,9 +301,8 @@ namespace DataRabbit.DBAccessing.Mapping
 			ILGenerator methodGen = methodBuilder.GetILGenerator();		
 			methodGen.Emit(OpCodes.Nop);
 				
-			foreach(PropertyInfo pro in entityType.GetProperties())
+			foreach(PropertyInfo property in entityType.GetProperties())
 			{
-				PropertyInfo property = pro;
 				//only when the column exists in inMemoryTable, we write the  
 				if(!dataSchema.Contains(property.Name))
 				{
