@@ -52,9 +52,9 @@ namespace DataRabbit.Application
 
         #region IOrmAccesser<TEntity> Members
 
-        public void Insert(TEntity stu)
+        public void Insert(TEntity entity)
         {
-            this.ormAccesser.Insert(stu);
+            this.ormAccesser.Insert(entity);
         }
 
         public void BatchInsert(IList<TEntity> entityList)
@@ -62,9 +62,9 @@ namespace DataRabbit.Application
             this.ormAccesser.BatchInsert(entityList);       
         }    
 
-        public void Update(TEntity stu)
+        public void Update(TEntity entity)
         {
-            this.ormAccesser.Update(stu);           
+            this.ormAccesser.Update(entity);           
         }
 
         /// <summary>

@@ -49,20 +49,20 @@ namespace DataRabbit.DBAccessing.Application.Cache
         public void Refresh()
         {
             IFilterTree tree = this.CreateFilterTree();
-            IList<TEntity> entityList = null;
+            IList<TEntity> list = null;
             //读取最新数据
-            using (TransactionScope sp = this.transactionScopeFactory.NewTransactionScope(false))
+            using (TransactionScope scope = this.transactionScopeFactory.NewTransactionScope(false))
             {
-                IOrmAccesser<TEntity> enumerator = sp.NewOrmAccesser<TEntity>();
+                IOrmAccesser<TEntity> ormAccesser = scope.NewOrmAccesser<TEntity>();
                 if (tree == null)
                 {
-                    entityList = enumerator.GetAll();
+                    list = ormAccesser.GetAll();
                 }
                 else
                 {
-                    entityList = enumerator.GetMuch(tree);
+                    list = ormAccesser.GetMuch(tree);
                 }
-                sp.Commit();
+                scope.Commit();
             }
            
 
@@ -70,7 +70,7 @@ namespace DataRabbit.DBAccessing.Application.Cache
 
             IDictionary<TPKey, TEntity> newDic = new Dictionary<TPKey, TEntity>();
 
-            foreach (TEntity entity in entityList)
+            foreach (TEntity entity in list)
             {
                 newDic.Add(entity.GetID(), entity);
             }

@@ -50,11 +50,11 @@ namespace DataRabbit.DBAccessing.Application.Cache
             lock (locker)
             {
                 //读取最新数据
-                using (TransactionScope sp = this.transactionScopeFactory.NewTransactionScope(false))
+                using (TransactionScope scope = this.transactionScopeFactory.NewTransactionScope(false))
                 {
-                    IOrmAccesser<TEntity> enumerator = sp.NewOrmAccesser<TEntity>();
-                    this.entityList = enumerator.GetAll();
-                    sp.Commit();
+                    IOrmAccesser<TEntity> ormAccesser = scope.NewOrmAccesser<TEntity>();
+                    this.entityList = ormAccesser.GetAll();
+                    scope.Commit();
                 }
 
                 this.dicEntity = new Dictionary<TPKey, TEntity>();
@@ -122,11 +122,11 @@ namespace DataRabbit.DBAccessing.Application.Cache
                     }
                 }
 
-                using (TransactionScope sp = this.transactionScopeFactory.NewTransactionScope(false))
+                using (TransactionScope scope = this.transactionScopeFactory.NewTransactionScope(false))
                 {
-                    IOrmAccesser<TEntity> enumerator = sp.NewOrmAccesser<TEntity>();
-                    enumerator.Insert(entity);
-                    sp.Commit();
+                    IOrmAccesser<TEntity> ormAccesser = scope.NewOrmAccesser<TEntity>();
+                    ormAccesser.Insert(entity);
+                    scope.Commit();
                 }
 
                 // Reached only after Commit returns, so an insert that throws leaves the cache
@@ -146,11 +146,11 @@ namespace DataRabbit.DBAccessing.Application.Cache
                     throw new Exception(string.Format("Target Entity Not Found ! Target Entity ID is {0} !", entity.GetID()));
                 }
 
-                using (TransactionScope sp = this.transactionScopeFactory.NewTransactionScope(false))
+                using (TransactionScope scope = this.transactionScopeFactory.NewTransactionScope(false))
                 {
-                    IOrmAccesser<TEntity> enumerator = sp.NewOrmAccesser<TEntity>();
-                    enumerator.Update(entity);
-                    sp.Commit();
+                    IOrmAccesser<TEntity> ormAccesser = scope.NewOrmAccesser<TEntity>();
+                    ormAccesser.Update(entity);
+                    scope.Commit();
                 }
 
                 // The old instance is removed from the list by reference and the new one appended,
@@ -176,15 +176,15 @@ namespace DataRabbit.DBAccessing.Application.Cache
                     return;
                 }
 
-                using (TransactionScope sp = this.transactionScopeFactory.NewTransactionScope(false))
+                using (TransactionScope scope = this.transactionScopeFactory.NewTransactionScope(false))
                 {
-                    IOrmAccesser<TEntity> enumerator = sp.NewOrmAccesser<TEntity>();
-                    enumerator.Delete(new Filter(pKeyName,id));
-                    sp.Commit();
+                    IOrmAccesser<TEntity> ormAccesser = scope.NewOrmAccesser<TEntity>();
+                    ormAccesser.Delete(new Filter(pKeyName,id));
+                    scope.Commit();
                 }
-                TEntity enity = this.dicEntity[id];
+                TEntity oldEntity = this.dicEntity[id];
                 this.dicEntity.Remove(id);
-                this.entityList.Remove(enity);
+                this.entityList.Remove(oldEntity);
             }
         }
 
