@@ -82,12 +82,11 @@ namespace DataRabbit.EntityCreator
         private void WriteHeader(string namespace_str, string class_name, string tableDescription)
         {
 	
-		    string t = "namespace " + namespace_str;
 		    this.AppendText_noSpace("using System;");
 		    this.AppendText_noSpace("using System.Collections.Generic;");
 		    this.AppendText_noSpace("using DataRabbit;");
 		    this.AppendText_noSpace("");
-		    this.AppendText_noSpace(t);
+		    this.AppendText_noSpace("namespace " + namespace_str);
 		    this.AppendText_noSpace("{");
 
             string classStr = null;
@@ -256,9 +255,6 @@ namespace DataRabbit.EntityCreator
             string typeStr = systype.ToString();
 
             string colName = col.ColumnName;
-
-            // Not read by the shown code.
-            bool propertyUpper = true;
 
             // The property is the column name with its first character upper-cased. The backing
             // field is "m_" plus that, for example column "name" gives Name and m_Name.

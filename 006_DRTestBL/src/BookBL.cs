@@ -70,14 +70,14 @@ namespace DRTest.BL
         {
             Book result = null;
 
-            // Unlike the other methods this scope passes true, so the price lookup and the book
-            // lookup share one scope; the code does not show what true selects.
+            // Unlike the other methods this scope opens a transaction, so the price lookup and the
+            // book lookup run in one transaction.
             using (TransactionScope ts = this.transactionScopeFactory.NewTransactionScope(true))
             {
                 BookBEM bem = new BookBEM(ts);
                 decimal maxPrice = bem.GetExpensivePrice();
                 // Looks the book up by the maximum price just read; when several books share that
-                // price, the summary says the first is returned.
+                // price, the first is returned.
                 result = bem.GetBook(maxPrice);
                 ts.Commit();
             }
