@@ -65,10 +65,9 @@ namespace ESBasic.Emit
         /// </summary>
         public bool IsFrom(System.Type origin, System.Type interf)
         {
-            // Casting to object forces reference equality, so the match is on the identical Type
-            // instances, not on any overloaded == operator. Two nulls also match, so a bag made
-            // with the parameterless constructor matches a query for null types.
-            if ((object)this.originType == (object)origin && (object)this.interfaceType == (object)interf)
+            // Two nulls also match, so a bag made with the parameterless constructor matches a
+            // query for null types.
+            if (this.originType == origin && this.interfaceType == interf)
             {
                 return true;
             }
