@@ -45,7 +45,7 @@ namespace DataRabbit.Tests.DRTest
             {
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
             }
-            return Path.Combine(dir, "008_DRTestUI", "TestDB.sql");
+            return Path.Combine(dir, "DRTest.UI", "TestDB.sql");
         }
 
         [Fact]

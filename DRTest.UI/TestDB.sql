@@ -1,5 +1,5 @@
 -- TestDB：图书借阅演示程序（DRTest）的数据库，运行于 SQL Server。
--- 表和字段与 007_DRTestEntity 的实体一致；Enabled、Returned 用 bit，读出为 bool。
+-- 表和字段与 DRTest.Entity 的实体一致；Enabled、Returned 用 bit，读出为 bool。
 -- 示例会员的密码都是 123456，Password 字段保存其 MD5 值（32 个小写十六进制字符）：
 --   e10adc3949ba59abbe56e057f20f883e
 -- 会员登录成功后，该字段改存 MD5 值的加盐哈希。
