@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using DataRabbit.DBAccessing.Core;
 using DataRabbit.DBAccessing.ORM;
@@ -51,7 +52,7 @@ namespace DataRabbit.DBAccessing.Application
         /// <summary>
         /// The tables of the ORM and table accessers handed out, each once, in the order first met.
         /// </summary>
-        private System.Collections.Generic.IList<string> tableList = new System.Collections.Generic.List<string>();
+        private IList<string> tableList = new List<string>();
 
         public TransactionScope(IDataAccesser accesser, bool enableTransaction, IDBOperationLogger logger)
             : this(accesser, enableTransaction)

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using ESBasic;
 
 namespace DataRabbit.DBAccessing.ORM
@@ -52,8 +54,8 @@ namespace DataRabbit.DBAccessing.ORM
             if (this.ComparisonOperator == ComparisonOperators.In)
             {
                 // One parameter per item of the list: paraName_0, paraName_1, ...
-                System.Collections.Generic.IList<string> paras = new System.Collections.Generic.List<string>();
-                foreach (object item in (System.Collections.IEnumerable)this.ColumnValue)
+                IList<string> paras = new List<string>();
+                foreach (object item in (IEnumerable)this.ColumnValue)
                 {
                     paras.Add(eleFactory.ParameterPrefix + paraName + "_" + paras.Count);
                 }
