@@ -15,14 +15,19 @@ namespace DataRabbit.Stubs
         private readonly StandInParameterCollection parameters = new StandInParameterCollection();
         private StandInConnection connection;
         private StandInTransaction transaction;
+        private string commandText;
+        private int commandTimeout;
+        private CommandType commandType;
+        private UpdateRowSource updatedRowSource;
+        private bool designTimeVisible;
 
         public StandInCommand() { CommandTimeout = 30; CommandType = CommandType.Text; UpdatedRowSource = UpdateRowSource.Both; }
 
-        public override string CommandText { get; set; }
-        public override int CommandTimeout { get; set; }
-        public override CommandType CommandType { get; set; }
-        public override UpdateRowSource UpdatedRowSource { get; set; }
-        public override bool DesignTimeVisible { get; set; }
+        public override string CommandText { get { return commandText; } set { commandText = value; } }
+        public override int CommandTimeout { get { return commandTimeout; } set { commandTimeout = value; } }
+        public override CommandType CommandType { get { return commandType; } set { commandType = value; } }
+        public override UpdateRowSource UpdatedRowSource { get { return updatedRowSource; } set { updatedRowSource = value; } }
+        public override bool DesignTimeVisible { get { return designTimeVisible; } set { designTimeVisible = value; } }
         protected override DbConnection DbConnection { get { return connection; } set { connection = (StandInConnection)value; } }
         protected override DbTransaction DbTransaction { get { return transaction; } set { transaction = (StandInTransaction)value; } }
         protected override DbParameterCollection DbParameterCollection { get { return parameters; } }

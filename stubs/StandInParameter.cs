@@ -11,6 +11,14 @@ namespace DataRabbit.Stubs
     public sealed class StandInParameter : DbParameter
     {
         private DbType? dbType;
+        private ParameterDirection direction;
+        private bool isNullable;
+        private string parameterName;
+        private int size;
+        private string sourceColumn;
+        private bool sourceColumnNullMapping;
+        private DataRowVersion sourceVersion;
+        private object paraValue;
 
         public StandInParameter() { Direction = ParameterDirection.Input; SourceVersion = DataRowVersion.Current; }
         public StandInParameter(string name, object value) : this() { ParameterName = name; Value = value; }
@@ -20,14 +28,14 @@ namespace DataRabbit.Stubs
 
         public override DbType DbType { get { return dbType ?? DbType.Object; } set { dbType = value; } }
         public override void ResetDbType() { dbType = null; }
-        public override ParameterDirection Direction { get; set; }
-        public override bool IsNullable { get; set; }
-        public override string ParameterName { get; set; }
-        public override int Size { get; set; }
-        public override string SourceColumn { get; set; }
-        public override bool SourceColumnNullMapping { get; set; }
-        public override DataRowVersion SourceVersion { get; set; }
-        public override object Value { get; set; }
+        public override ParameterDirection Direction { get { return direction; } set { direction = value; } }
+        public override bool IsNullable { get { return isNullable; } set { isNullable = value; } }
+        public override string ParameterName { get { return parameterName; } set { parameterName = value; } }
+        public override int Size { get { return size; } set { size = value; } }
+        public override string SourceColumn { get { return sourceColumn; } set { sourceColumn = value; } }
+        public override bool SourceColumnNullMapping { get { return sourceColumnNullMapping; } set { sourceColumnNullMapping = value; } }
+        public override DataRowVersion SourceVersion { get { return sourceVersion; } set { sourceVersion = value; } }
+        public override object Value { get { return paraValue; } set { paraValue = value; } }
     }
 
     public sealed class StandInParameterCollection : DbParameterCollection
