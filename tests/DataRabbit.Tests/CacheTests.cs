@@ -14,9 +14,12 @@ namespace DataRabbit.Tests.Caches
 {
     public class CacheItem : Cache001.ICachedEntity<int>, Cache003.ICachedEntity<int>, ISyncCachedEntity<int>
     {
-        public int ID { get; set; }
-        public string Name { get; set; }
-        public int Kind { get; set; }
+        private int id;
+        public int ID { get { return this.id; } set { this.id = value; } }
+        private string name;
+        public string Name { get { return this.name; } set { this.name = value; } }
+        private int kind;
+        public int Kind { get { return this.kind; } set { this.kind = value; } }
         public int GetID() { return this.ID; }
         public object Clone() { return this.MemberwiseClone(); }
     }

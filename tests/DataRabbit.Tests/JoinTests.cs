@@ -74,10 +74,14 @@ namespace DataRabbit.Tests
 
         public class LevelHolder
         {
-            public string ID { get; set; }
-            public UserLevel Level { get; set; }
-            public byte[] Photo { get; set; }
-            public List<string> Tags { get; set; }
+            private string id;
+            public string ID { get { return this.id; } set { this.id = value; } }
+            private UserLevel level;
+            public UserLevel Level { get { return this.level; } set { this.level = value; } }
+            private byte[] photo;
+            public byte[] Photo { get { return this.photo; } set { this.photo = value; } }
+            private List<string> tags;
+            public List<string> Tags { get { return this.tags; } set { this.tags = value; } }
         }
     }
 }

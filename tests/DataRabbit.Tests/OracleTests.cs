@@ -16,9 +16,12 @@ namespace DataRabbit.Tests.Oracle
     /// into the property's type.</summary>
     public class ORABOOK
     {
-        public decimal ID { get; set; }
-        public string NAME { get; set; }
-        public decimal PRICE { get; set; }
+        private decimal id;
+        public decimal ID { get { return this.id; } set { this.id = value; } }
+        private string name;
+        public string NAME { get { return this.name; } set { this.name = value; } }
+        private decimal price;
+        public decimal PRICE { get { return this.price; } set { this.price = value; } }
     }
 
     public class OracleTests

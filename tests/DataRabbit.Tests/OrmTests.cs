@@ -16,19 +16,28 @@ namespace DataRabbit.Tests.Orm
 {
     public class OrmMember
     {
-        public string ID { get; set; }
-        public string Name { get; set; }
-        public int Level { get; set; }
-        public byte[] Photo { get; set; }
-        public IList<OrmRent> Rents { get; set; }
+        private string id;
+        public string ID { get { return this.id; } set { this.id = value; } }
+        private string name;
+        public string Name { get { return this.name; } set { this.name = value; } }
+        private int level;
+        public int Level { get { return this.level; } set { this.level = value; } }
+        private byte[] photo;
+        public byte[] Photo { get { return this.photo; } set { this.photo = value; } }
+        private IList<OrmRent> rents;
+        public IList<OrmRent> Rents { get { return this.rents; } set { this.rents = value; } }
     }
 
     public class OrmRent
     {
-        public int AutoID { get; set; }
-        public string MemberID { get; set; }
-        public bool Returned { get; set; }
-        public OrmMember OrmMember { get; set; }
+        private int autoID;
+        public int AutoID { get { return this.autoID; } set { this.autoID = value; } }
+        private string memberID;
+        public string MemberID { get { return this.memberID; } set { this.memberID = value; } }
+        private bool returned;
+        public bool Returned { get { return this.returned; } set { this.returned = value; } }
+        private OrmMember ormMember;
+        public OrmMember OrmMember { get { return this.ormMember; } set { this.ormMember = value; } }
     }
 
     /// <summary>Passes its Check only with a Text; every setter marks its column dirty.</summary>
@@ -48,14 +57,17 @@ namespace DataRabbit.Tests.Orm
 
     public class OrmScore
     {
-        public int? Points { get; set; }
+        private int? points;
+        public int? Points { get { return this.points; } set { this.points = value; } }
     }
 
     [Entity]
     public class OrmCreated
     {
-        public int ID { get; set; }
-        public string Title { get; set; }
+        private int id;
+        public int ID { get { return this.id; } set { this.id = value; } }
+        private string title;
+        public string Title { get { return this.title; } set { this.title = value; } }
     }
 
     public class OrmTests
