@@ -287,16 +287,16 @@ namespace DataRabbit.EntityCreator
             this.AppendText_noSpace("}");
         }
 
-        private void AppendText(string ss)
+        private void AppendText(string line)
         {
             // Every line written this way gets one extra tab, so it sits one level inside the
             // namespace.
-            this.fileText_strBuilder.Append("\t" + ss);
+            this.fileText_strBuilder.Append("\t" + line);
             this.fileText_strBuilder.Append("\n");
         }
-        private void AppendText_noSpace(string ss)
+        private void AppendText_noSpace(string line)
         {
-            this.fileText_strBuilder.Append(ss);
+            this.fileText_strBuilder.Append(line);
             this.fileText_strBuilder.Append("\n");
         }
     }

@@ -55,7 +55,7 @@ namespace DataRabbit.DBAccessing.Relation
                 else
                 {
                     int count = this.ItemCount - pageSize * pageIndex;
-                    string str1 = string.Format(
+                    string tailQuery = string.Format(
                         "Select top {0} {1} from {2} {3} ORDER BY {4} {5} ",
                         count,
                         fields,
@@ -66,7 +66,7 @@ namespace DataRabbit.DBAccessing.Relation
                     string result= string.Format(
                         "Select top {0} * from ({1}) DERIVEDTBL ORDER BY {2} {3} ",
                        pageSize,
-                       str1,
+                       tailQuery,
                        this.pkeyAlias,
                        ascFlag);
                     return result;

@@ -222,15 +222,15 @@ namespace DataRabbit.DBAccessing.Schema
             {
                 if(column.AutoIncreased)
                 {
-                    string sql1 = "SEQ_" + table.ToUpper() + "_" + column.ColumnName.ToUpper();
-                    string command1 = string.Format(@"CREATE SEQUENCE {0} INCREMENT BY 1 START " + //定义序列
-                        @" WITH 1 MAXVALUE 1.0E28 MINVALUE 1 NOCYCLE CACHE 20 NOORDER",sql1);
-                    string sql2 = "TRG_" + table.ToUpper() + "_" + column.ColumnName.ToUpper();
-                    string command2=string.Format(
+                    string sequenceName = "SEQ_" + table.ToUpper() + "_" + column.ColumnName.ToUpper();
+                    string createSequence = string.Format(@"CREATE SEQUENCE {0} INCREMENT BY 1 START " + //定义序列
+                        @" WITH 1 MAXVALUE 1.0E28 MINVALUE 1 NOCYCLE CACHE 20 NOORDER",sequenceName);
+                    string triggerName = "TRG_" + table.ToUpper() + "_" + column.ColumnName.ToUpper();
+                    string createTrigger=string.Format(
                         @"create or replace trigger {0} before insert on {1} for each row " +
-                        @"begin select {2}.nextval into :new.{3} from dual; end; ",sql2,table,sql1,column.ColumnName);
-                    this.commandExcuter.DoCommand(command1);
-                    this.commandExcuter.DoCommand(command2);
+                        @"begin select {2}.nextval into :new.{3} from dual; end; ",triggerName,table,sequenceName,column.ColumnName);
+                    this.commandExcuter.DoCommand(createSequence);
+                    this.commandExcuter.DoCommand(createTrigger);
                 }
             }
 
