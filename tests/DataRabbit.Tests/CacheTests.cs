@@ -7,12 +7,12 @@ using DataRabbit.DBAccessing.ORM;
 using ESBasic;
 using ESBasic.ObjectManagement.Cache;
 using Xunit;
-using Cache001 = DataRabbit.DBAccessing.Application.Cache;
-using Cache003 = DataRabbit.Application.Cache;
+using DbCache = DataRabbit.DBAccessing.Application.Cache;
+using AppCache = DataRabbit.Application.Cache;
 
 namespace DataRabbit.Tests.Caches
 {
-    public class CacheItem : Cache001.ICachedEntity<int>, Cache003.ICachedEntity<int>, ISyncCachedEntity<int>
+    public class CacheItem : DbCache.ICachedEntity<int>, AppCache.ICachedEntity<int>, ISyncCachedEntity<int>
     {
         private int id;
         public int ID { get { return this.id; } set { this.id = value; } }
@@ -24,17 +24,17 @@ namespace DataRabbit.Tests.Caches
         public object Clone() { return this.MemberwiseClone(); }
     }
 
-    public class KindOneCache001 : Cache001.EntityCache<int, CacheItem>
+    public class KindOneDbCache : DbCache.EntityCache<int, CacheItem>
     {
         protected override IFilterTree CreateFilterTree() { return CacheTests.KindOne(); }
     }
 
-    public class KindOneCache003 : Cache003.EntityCache<int, CacheItem>
+    public class KindOneAppCache : AppCache.EntityCache<int, CacheItem>
     {
         protected override IFilterTree CreateFilterTree() { return CacheTests.KindOne(); }
     }
 
-    /// <summary>Both sets of entity caches over one stand-in table: 001's on 002's factory, 003's on its own.</summary>
+    /// <summary>Both sets of entity caches over one stand-in table: DBAccessing.Application.Cache's on its namespace's factory, Application.Cache's on its own.</summary>
     public class CacheTests
     {
         private const string DbName = "CacheTests";
@@ -82,21 +82,21 @@ namespace DataRabbit.Tests.Caches
         [Fact]
         public void EntityCaches_LoadTableOrFilterTree_RefreshOnMiss_SurviveAFailingHandler()
         {
-            Cache001.EntityCache<int, CacheItem> whole001 = new Cache001.EntityCache<int, CacheItem>();
-            whole001.TransactionScopeFactory = this.factory;
-            this.CheckEntityCache(whole001, whole001.GetEntity, whole001.GetEntityList, h => whole001.CacheRefreshed += h);
-            Cache003.EntityCache<int, CacheItem> whole003 = new Cache003.EntityCache<int, CacheItem>();
-            whole003.TransactionScopeFactory = this.appFactory;
-            this.CheckEntityCache(whole003, whole003.GetEntity, whole003.GetEntityList, h => whole003.CacheRefreshed += h);
+            DbCache.EntityCache<int, CacheItem> wholeDb = new DbCache.EntityCache<int, CacheItem>();
+            wholeDb.TransactionScopeFactory = this.factory;
+            this.CheckEntityCache(wholeDb, wholeDb.GetEntity, wholeDb.GetEntityList, h => wholeDb.CacheRefreshed += h);
+            AppCache.EntityCache<int, CacheItem> wholeApp = new AppCache.EntityCache<int, CacheItem>();
+            wholeApp.TransactionScopeFactory = this.appFactory;
+            this.CheckEntityCache(wholeApp, wholeApp.GetEntity, wholeApp.GetEntityList, h => wholeApp.CacheRefreshed += h);
 
-            KindOneCache001 kind001 = new KindOneCache001();
-            kind001.TransactionScopeFactory = this.factory;
-            kind001.Initialize();
-            Assert.Equal("a,c", Names(kind001.GetEntityList()));
-            KindOneCache003 kind003 = new KindOneCache003();
-            kind003.TransactionScopeFactory = this.appFactory;
-            kind003.Refresh();
-            Assert.Equal("a,c", Names(kind003.GetEntityList()));
+            KindOneDbCache kindDb = new KindOneDbCache();
+            kindDb.TransactionScopeFactory = this.factory;
+            kindDb.Initialize();
+            Assert.Equal("a,c", Names(kindDb.GetEntityList()));
+            KindOneAppCache kindApp = new KindOneAppCache();
+            kindApp.TransactionScopeFactory = this.appFactory;
+            kindApp.Refresh();
+            Assert.Equal("a,c", Names(kindApp.GetEntityList()));
         }
 
         private void CheckEntityCache(ICache cache, Func<int, CacheItem> get, Func<IList<CacheItem>> list, Action<CbSimple> subscribe)
@@ -118,25 +118,25 @@ namespace DataRabbit.Tests.Caches
         [Fact]
         public void SyncEntityCaches_WriteThroughAndHandOutClones()
         {
-            Cache001.SyncEntityCache<int, CacheItem> sync001 = new Cache001.SyncEntityCache<int, CacheItem>();
-            sync001.TransactionScopeFactory = this.factory;
-            this.CheckSyncCache(sync001.Initialize, b => sync001.PKeyAutoIncreased = b, sync001.Insert, sync001.Update, sync001.Delete, sync001.GetEntityCopy);
+            DbCache.SyncEntityCache<int, CacheItem> syncDb = new DbCache.SyncEntityCache<int, CacheItem>();
+            syncDb.TransactionScopeFactory = this.factory;
+            this.CheckSyncCache(syncDb.Initialize, b => syncDb.PKeyAutoIncreased = b, syncDb.Insert, syncDb.Update, syncDb.Delete, syncDb.GetEntityCopy);
 
             int id = this.AddRow("e", 2);
-            sync001.Reload();
-            Assert.Equal("e", sync001.GetEntityCopy(id).Name);
-            IList<CacheItem> read = sync001.GetEntityList4Read();
-            Assert.NotSame(read, sync001.GetEntityList4Read());
-            Assert.Same(read[0], sync001.GetEntityList4Read()[0]);
-            Assert.NotSame(read[0], sync001.GetEntityCopyList()[0]);
-            Assert.Equal(Names(read), Names(sync001.GetEntityCopyList()));
+            syncDb.Reload();
+            Assert.Equal("e", syncDb.GetEntityCopy(id).Name);
+            IList<CacheItem> read = syncDb.GetEntityList4Read();
+            Assert.NotSame(read, syncDb.GetEntityList4Read());
+            Assert.Same(read[0], syncDb.GetEntityList4Read()[0]);
+            Assert.NotSame(read[0], syncDb.GetEntityCopyList()[0]);
+            Assert.Equal(Names(read), Names(syncDb.GetEntityCopyList()));
 
-            Cache003.SyncEntityCache<int, CacheItem> sync003 = new Cache003.SyncEntityCache<int, CacheItem>();
-            sync003.TransactionScopeFactory = this.appFactory;
-            this.CheckSyncCache(sync003.Initialize, b => sync003.PKeyAutoIncreased = b, sync003.Insert, sync003.Update, sync003.Delete, sync003.GetEntityCopy);
-            IList<CacheItem> copy = sync003.GetEntityListCopy();
-            Assert.NotSame(copy, sync003.GetEntityListCopy());
-            Assert.Same(copy[0], sync003.GetEntityListCopy()[0]);
+            AppCache.SyncEntityCache<int, CacheItem> syncApp = new AppCache.SyncEntityCache<int, CacheItem>();
+            syncApp.TransactionScopeFactory = this.appFactory;
+            this.CheckSyncCache(syncApp.Initialize, b => syncApp.PKeyAutoIncreased = b, syncApp.Insert, syncApp.Update, syncApp.Delete, syncApp.GetEntityCopy);
+            IList<CacheItem> copy = syncApp.GetEntityListCopy();
+            Assert.NotSame(copy, syncApp.GetEntityListCopy());
+            Assert.Same(copy[0], syncApp.GetEntityListCopy()[0]);
         }
 
         private void CheckSyncCache(Action initialize, Action<bool> autoIncreased, Action<CacheItem> insert, Action<CacheItem> update, Action<int> delete, Func<int, CacheItem> copy)

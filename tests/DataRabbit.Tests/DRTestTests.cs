@@ -13,7 +13,7 @@ using Xunit;
 namespace DataRabbit.Tests.DRTest
 {
     /// <summary>
-    /// The book-lending demo's business logic over TestDB.sql, as 008's Program joins it.
+    /// The book-lending demo's business logic over TestDB.sql, as DRTest.UI's Program joins it.
     /// </summary>
     public class DRTestTests
     {
