@@ -67,7 +67,7 @@ namespace DataRabbit.DBAccessing.ORM
                 return string.Format("{0}{1}({2})", col, EnumDescription.GetFieldText(ComparisonOperator), string.Join(",", paras));
             }
 
-            return string.Format("{0}{1}{2}{3}", new object[] { col, EnumDescription.GetFieldText(ComparisonOperator), eleFactory.ParameterPrefix, paraName });
+            return string.Format("{0}{1}{2}{3}", col, EnumDescription.GetFieldText(ComparisonOperator), eleFactory.ParameterPrefix, paraName);
         }        
     }
 }
